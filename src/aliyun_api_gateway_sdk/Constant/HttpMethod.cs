@@ -1,0 +1,14 @@
+namespace aliyun_api_gateway_sdk.Constant
+{
+    /// <summary>
+    /// Method names are uppercase because HTTP method tokens are case-sensitive.
+    /// </summary>
+    public class HttpMethod
+    {
+        public const string GET = "GET";
+        public const string POST = "POST";
+        public const string PUT = "PUT";
+        public const string DELETE = "DELETE";
+        public const string HEAD = "HEAD";
+    }
+}

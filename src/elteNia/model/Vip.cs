@@ -1,0 +1,8 @@
+namespace elteNia.model
+{
+    class Vip
+    {
+        public string type { get; set; }
+        public string endTime { get; set; }
+    }
+}

@@ -1,7 +1,6 @@
 using aliyun_api_gateway_sdk.Util;
 using DazzleUI2.Demo;
 using DazzleUI2.Demo.Properties;
-using dub.Util;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;

@@ -299,5 +299,13 @@ namespace WpfSplit
             }
             return li;
         }
+
+        /// <summary>
+        /// UTF-8 percent-encoding with upper-case hex, as request signatures expect.
+        /// </summary>
+        public static string UrlEncode(string str)
+        {
+            return Uri.EscapeDataString(str);
+        }
     }
 }

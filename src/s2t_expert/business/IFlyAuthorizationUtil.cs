@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using aliyun_api_gateway_sdk.Util;
 using DazzleUI2.Demo.ifly.util;
-using DazzleUI2.Demo.logService;
 using System.Web;
 
 namespace s2t_expert.business

@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using DazzleUI2.Demo.ViewModel;
-using DazzleUI2.Demo.logService;
 using DazzleUI2.Demo.config;
 
 namespace s2t_expert.business

@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using DazzleUI2.Demo.pages.JSZX;
 
 namespace DazzleUI2.Demo.Model
 {

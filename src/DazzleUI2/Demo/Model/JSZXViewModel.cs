@@ -5,7 +5,6 @@ using DazzleUI2.Demo.pages.ViewModel;
 using DazzleUI2.Demo.alibaba.api;
 using NAudio.Wave;
 using System.Collections.ObjectModel;
-using DazzleUI2.Demo.pages.JSZX;
 using System.Windows.Controls;
 using DazzleUI2.Demo.util;
 using WpfSplit;
@@ -153,7 +152,7 @@ namespace DazzleUI2.Demo.Model
         {
             foreach (VoiceFileInfo tempFile in VoiceFiles)
             {
-                LfasrSDKUtil.GetS2TResult(tempFile, true);
+                LfasrSDKUtil.GetS2TResult(tempFile);
             }
         }
 

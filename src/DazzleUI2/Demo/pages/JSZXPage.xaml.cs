@@ -1,5 +1,4 @@
 using DazzleUI2.Demo.alibaba.api;
-using DazzleUI2.Demo.alibaba.dto;
 using DazzleUI2.Demo.ifly;
 using DazzleUI2.Demo.ifly.dto;
 using DazzleUI2.Demo.log;
@@ -244,7 +243,7 @@ namespace DazzleUI2.Demo.pages
                 {
                     if ("转写中...".Equals(vfi.Status))
                     {
-                        string data = LfasrSDKUtil.GetS2TResult(vfi, true);
+                        string data = LfasrSDKUtil.GetS2TResult(vfi);
                         this.ForResult(vfi, data);
                     }
                     if (!"转写完成".Equals(vfi.Status))
@@ -285,8 +284,8 @@ namespace DazzleUI2.Demo.pages
         private void saveResult(VoiceFileInfo vfi, string data)
         {
             // The alternative saver is used when filler words are dropped or subtitles are
-            // requested. This depends on vfi.s2TParam having been set, which is not done in this
-            // page. When it is null, the registered-flag saver is used.
+            // requested, as SendS2t records on vfi.s2TParam. When it is null, the registered-flag
+            // saver is used.
             if (vfi.s2TParam != null && (vfi.s2TParam.RetentiveModalWords == false || vfi.s2TParam.HasParticiple == true))
             {
                 OperateSaveFile.saveResult20(data, vfi);
@@ -307,6 +306,7 @@ namespace DazzleUI2.Demo.pages
                 this.ChangeUI(vfi.Path + "加载中...");
                 if (LfasrSDKUtil.SendS2T(vfi, _s2TParam))
                 {
+                    vfi.s2TParam = _s2TParam;
                     vfi.Status = "转写中...";
                     // Usage is logged to the account server only after a successful submit, using
                     // the task id the SDK filled in on vfi.

@@ -568,7 +568,7 @@ namespace DazzleUI2.Demo.pages
             // The temp name is the file name without its extension, under temp\. A name with no
             // '.' makes `Substring` throw, and `ChangeFile` reports that as an error.
             vfi.tempPath = string.Format("temp\\{0}temp.mp3", vfi.Name.Substring(0, vfi.Name.LastIndexOf('.')));
-            FFmpegUtil.Convert(vfi.Path, vfi.tempPath, 16000, 16, 1,false);
+            FFmpegUtil.Convert(vfi.Path, vfi.tempPath, rate, 16, 1,false);
             return vfi.tempPath;
         }
 

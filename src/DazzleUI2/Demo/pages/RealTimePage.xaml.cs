@@ -1,4 +1,3 @@
-using DazzleUI2.Demo.Controls;
 using DazzleUI2.Demo.Model;
 using DazzleUI2.Demo.util;
 using DazzleUI2.Demo.window;
@@ -305,11 +304,32 @@ namespace DazzleUI2.Demo.pages
         }
 
         /// <summary>
+        /// Starts the view model only when IsHasRight() lets this run go ahead; a started run
+        /// clears the text of the previous one.
+        /// </summary>
+        private void startBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (rtvm.IsRunning)
+            {
+                return;
+            }
+            if (!IsHasRight())
+            {
+                return;
+            }
+            if (rtvm.Start())
+            {
+                richTextBox.Document.Blocks.Clear();
+            }
+        }
+
+        /// <summary>
         /// Saving waits 5 s on a thread-pool thread before reading the text, giving late
         /// recognition results time to arrive. The UI thread is not blocked.
         /// </summary>
         private void stopBtn_Click(object sender, RoutedEventArgs e)
         {
+            rtvm.Stop();
             Action action = new Action(() =>
             {
                 Thread.Sleep(5000);

@@ -190,7 +190,7 @@ namespace DazzleUI2.Demo.pages
         /// <param name="vfi">语音文件信息</param>
         void get2TextStatus(util.VoiceFileInfo vfi)
         {
-            string result = ifly.LfasrSDKUtil.GetS2TResult(vfi, false);
+            string result = ifly.LfasrSDKUtil.GetS2TResult(vfi);
             ForResult(vfi, result);
         }
         /// <summary>

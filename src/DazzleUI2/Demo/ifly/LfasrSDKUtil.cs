@@ -19,7 +19,7 @@ namespace DazzleUI2.Demo.ifly
     /// <summary>
     /// 讯飞语音转写调用示例 调用WebAPI文档：https://doc.xfyun.cn/rest_api/%E8%AF%AD%E9%9F%B3%E8%AF%86%E5%88%AB.html 
     /// </summary>
-    class WebLfasrUtil
+    class LfasrSDKUtil
     {
         /// <summary>  
         /// 语音转写服务地址
@@ -172,7 +172,7 @@ namespace DazzleUI2.Demo.ifly
             {
                 if (apiResultDto.err_no != 0)
                 {
-                    return "fail:任务失败：" + JsonConvert.ToString(apiResultDto);
+                    return "fail:任务失败：" + JsonConvert.SerializeObject(apiResultDto);
                 }
                 string data = apiResultDto.data;
                 if (JsonConvert.DeserializeObject<ProgressStatus>(data).Status == 9)
@@ -299,7 +299,8 @@ namespace DazzleUI2.Demo.ifly
             // slice_num rounds up. 26214400 bytes / 10485760 = 2 with a remainder, so 3. An empty
             // file gives 0.
             param.Add("slice_num", "" + (fileLen / SLICE_SICE + (fileLen % SLICE_SICE == 0 ? 0 : 1)));
-            if (_s2tParam.HasParticiple)
+            // Filler words are told apart by the words' wp, so leaving them out needs participles too.
+            if (_s2tParam.HasParticiple || !_s2tParam.RetentiveModalWords)
             {
                 param.Add("has_participle", "true");
             }

@@ -105,7 +105,11 @@ namespace Aliyun.OSS.Samples
             while (true)
             {
                 string result = Util.OperateHttpWeb.getTaskResult(taskId);
-                ResponseBody body = string.IsNullOrEmpty(result) || result.Contains("fail") ? null : JsonConvert.DeserializeObject<ResponseBody>(result);
+                if (result.Contains("fail"))
+                {
+                    throw new Exception("转写失败：" + result);
+                }
+                ResponseBody body = string.IsNullOrEmpty(result) ? null : JsonConvert.DeserializeObject<ResponseBody>(result);
                 if (body != null && "SUCCEED".Equals(body.status))
                 {
                     Util.OperateHttpWeb.finishS2TLog(taskId, result);

@@ -19,7 +19,6 @@ namespace DazzleUI2.Demo.Tests
         public OnlineTranscriptionTests()
         {
             StandIn.Server.Paid = false;
-            StandIn.Server.FailNextTask = false;
             LfasrSDKUtil.SLICE_SICE = 32000;
         }
 

@@ -54,11 +54,6 @@ namespace StandInServers
                 created.HasParticiple = field("has_participle") == "true";
                 string id = NextId("lfasr");
                 lfasrTasks[id] = created;
-                if (FailNextTask)
-                {
-                    FailNextTask = false;
-                    FailTasks.Add(id);
-                }
                 return LfasrOk(id);
             }
             LfasrTask task;

@@ -34,7 +34,6 @@ namespace StandInServers
                 refused.Headers["X-Ca-Error-Message"] = "Invalid Signature";
                 return refused;
             }
-            LastParams[c.Path] = c.Params();
             switch (c.Path)
             {
                 case "/Verification":
@@ -64,7 +63,6 @@ namespace StandInServers
                 case "/task/getTaskResultHaoSelbeVex":
                     return Paid ? DorbeMexResult(c.Param("taskId")) : Unpaid();
                 case "/sysOther/advice":
-                    LastAdviceBody = c.Text();
                     LastAdviceForm = c.Params();
                     return Success();
                 case "/finishS2TLog":

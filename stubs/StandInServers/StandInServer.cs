@@ -54,17 +54,10 @@ namespace StandInServers
         /// <summary>iFly long-audio task ids whose getProgress reports a failed task.</summary>
         public HashSet<string> FailTasks { get; } = new HashSet<string>();
 
-        /// <summary>When set, the next prepared long-audio task fails (the flag then clears).</summary>
-        public bool FailNextTask { get; set; }
-
         /// <summary>One "METHOD host path" line per request, in arrival order.</summary>
         public List<string> Received { get; } = new List<string>();
 
-        /// <summary>Decoded query and form parameters of the last accepted call to each vendor path.</summary>
-        public Dictionary<string, Dictionary<string, string>> LastParams { get; } = new Dictionary<string, Dictionary<string, string>>();
-
-        /// <summary>Raw body and form fields of the last /sysOther/advice that passed the gateway.</summary>
-        public string LastAdviceBody { get; private set; }
+        /// <summary>Form fields of the last /sysOther/advice that passed the gateway.</summary>
         public Dictionary<string, string> LastAdviceForm { get; private set; }
 
         public StandInServer(int port)

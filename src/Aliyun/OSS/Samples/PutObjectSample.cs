@@ -74,20 +74,8 @@ namespace Aliyun.OSS.Samples
             RechargeCard card = getCard();
             string akId = AESUtil.AesDecrypt(card.appId, AESUtil.AESPW);
             string akSecret = AESUtil.AesDecrypt(card.secretKey, AESUtil.AESPW);
-            while (true)
-            {
-                HttpResponse response = HttpUtil.sendGet(FILE_TRANS_URL, taskId, akId, akSecret);
-                ResponseBody body = response.result == null ? null : JsonConvert.DeserializeObject<ResponseBody>(response.result);
-                if (body != null && "SUCCEED".Equals(body.status))
-                {
-                    return toDataResults(body, segmentIndex * 3600 * 1000);
-                }
-                if (body != null && "FAILED".Equals(body.status))
-                {
-                    throw new Exception("转写失败：" + taskId);
-                }
-                Thread.Sleep(POLL_INTERVAL);
-            }
+            ResponseBody body = waitFor(taskId, () => HttpUtil.sendGet(FILE_TRANS_URL, taskId, akId, akSecret).result);
+            return toDataResults(body, segmentIndex * 3600 * 1000);
         }
 
         public static string sendFileDorbeMex(string appKey, string ossLink, int seconds)
@@ -102,25 +90,18 @@ namespace Aliyun.OSS.Samples
 
         public static List<DataResult> getResultDorbeMex(string taskId)
         {
-            while (true)
+            string result = null;
+            ResponseBody body = waitFor(taskId, () =>
             {
-                string result = Util.OperateHttpWeb.getTaskResult(taskId);
+                result = Util.OperateHttpWeb.getTaskResult(taskId);
                 if (result.Contains("fail"))
                 {
                     throw new Exception("转写失败：" + result);
                 }
-                ResponseBody body = string.IsNullOrEmpty(result) ? null : JsonConvert.DeserializeObject<ResponseBody>(result);
-                if (body != null && "SUCCEED".Equals(body.status))
-                {
-                    Util.OperateHttpWeb.finishS2TLog(taskId, result);
-                    return toDataResults(body, 0);
-                }
-                if (body != null && "FAILED".Equals(body.status))
-                {
-                    throw new Exception("转写失败：" + taskId);
-                }
-                Thread.Sleep(POLL_INTERVAL);
-            }
+                return result;
+            });
+            Util.OperateHttpWeb.finishS2TLog(taskId, result);
+            return toDataResults(body, 0);
         }
 
         internal static List<DataResult> getResultBaidu(VoiceFileInfo vfi)
@@ -136,6 +117,27 @@ namespace Aliyun.OSS.Samples
                 throw new Exception("服务器繁忙");
             }
             return JsonConvert.DeserializeObject<RechargeCard>(result);
+        }
+
+        /// <summary>
+        /// Asks until the task has succeeded (throws when it failed); an empty answer is asked again.
+        /// </summary>
+        private static ResponseBody waitFor(string taskId, Func<string> ask)
+        {
+            while (true)
+            {
+                string result = ask();
+                ResponseBody body = string.IsNullOrEmpty(result) ? null : JsonConvert.DeserializeObject<ResponseBody>(result);
+                if (body != null && "SUCCEED".Equals(body.status))
+                {
+                    return body;
+                }
+                if (body != null && "FAILED".Equals(body.status))
+                {
+                    throw new Exception("转写失败：" + taskId);
+                }
+                Thread.Sleep(POLL_INTERVAL);
+            }
         }
 
         private static List<DataResult> toDataResults(ResponseBody body, int offset)

@@ -1,4 +1,6 @@
 using Microsoft.Win32;
+using System;
+using System.Security;
 
 namespace TagReceiver.Util
 {
@@ -19,11 +21,23 @@ namespace TagReceiver.Util
             }
         }
 
+        /// <summary>
+        /// 没有写权限（未以管理员身份运行时的 HKLM）时不写，值不缓存。
+        /// </summary>
         public void SetRegistryData(RegistryKey root, string subKey, string name, string value)
         {
-            using (RegistryKey key = root.CreateSubKey(subKey))
+            try
             {
-                key.SetValue(name, value);
+                using (RegistryKey key = root.CreateSubKey(subKey))
+                {
+                    key.SetValue(name, value);
+                }
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+            catch (SecurityException)
+            {
             }
         }
     }

@@ -49,9 +49,7 @@ namespace DazzleUI2.Demo.pages
 
         private void Hyperlink_Click_4(object sender, RoutedEventArgs e)
         {
-            // The scheme-relative address has no "http:", so Process.Start may not treat it as a
-            // web link. The resulting failure is caught below.
-            string url = @"//shang.qq.com/wpa/qunwpa?idkey=YOUR_GROUP_IDKEY";
+            string url = @"https://shang.qq.com/wpa/qunwpa?idkey=YOUR_GROUP_IDKEY";
             try
             {
                 Process.Start(url);

@@ -7,14 +7,15 @@ using System.Text;
 namespace WPF.DazzleUI2.Helpers
 {
     /// <summary>
-    /// 机器码：由本机硬件（网卡物理地址、处理器数）算出，每次调用都相同。
+    /// 机器码：由本机硬件（物理有线、无线网卡地址，处理器数）算出，每次调用都相同。
     /// </summary>
     class MachineCode
     {
         public static string GetMachineCodeString()
         {
             string macs = string.Join(",", NetworkInterface.GetAllNetworkInterfaces()
-                .Where(n => n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+                .Where(n => n.NetworkInterfaceType == NetworkInterfaceType.Ethernet || n.NetworkInterfaceType == NetworkInterfaceType.Wireless80211)
+                .Where(n => n.Description.IndexOf("Virtual", StringComparison.OrdinalIgnoreCase) < 0 && n.Description.IndexOf("VPN", StringComparison.OrdinalIgnoreCase) < 0)
                 .Select(n => n.GetPhysicalAddress().ToString())
                 .Where(m => m.Length > 0)
                 .OrderBy(m => m, StringComparer.Ordinal));

@@ -77,9 +77,13 @@ namespace DazzleUI2.Demo.Tests
         }
 
         [Fact]
-        public void An_unpaid_account_cannot_submit()
+        public void An_unpaid_account_cannot_submit_and_the_same_file_goes_through_once_paid()
         {
-            Assert.False(LfasrSDKUtil.SendS2T(NewFile(1), new S2TParam()));
+            VoiceFileInfo vfi = NewFile(1);
+            Assert.False(LfasrSDKUtil.SendS2T(vfi, new S2TParam()));
+
+            StandIn.Server.Paid = true;
+            Assert.True(LfasrSDKUtil.SendS2T(vfi, new S2TParam()));
         }
 
         [Fact]
@@ -109,6 +113,8 @@ namespace DazzleUI2.Demo.Tests
             string doc = Media.DocText(vfi.Path + "-文稿-转写结果.doc");
             Assert.Contains("第1段", doc);
             Assert.DoesNotContain("嗯", doc);
+            Assert.DoesNotContain("\n，", doc);
+            Assert.DoesNotContain("\n，", File.ReadAllText(vfi.Path + "-字幕.srt"));
         }
     }
 }

@@ -88,7 +88,7 @@ namespace UIShell.WpfShellPlugin
         }
 
         /// <summary>
-        /// 带分词的结果：不保留语气词时去掉语气词（wp 为 s）；要字幕时在标点（wp 为 p）处把句子切成字幕行，
+        /// 带分词的结果：不保留语气词时去掉语气词（wp 为 s）；要字幕时在标点（wp 为 p）处把句子切成字幕行，行不以标点开头，
         /// 时间取自分词（wordBg、wordEd 为相对句子 bg 的 10 毫秒帧）。
         /// </summary>
         public static void saveResult20(string data, VoiceFileInfo vfi)
@@ -115,6 +115,10 @@ namespace UIShell.WpfShellPlugin
                 List<Participle> line = new List<Participle>();
                 for (int i = 0; i < words.Count; i++)
                 {
+                    if (line.Count == 0 && words[i].wp == "p")
+                    {
+                        continue;
+                    }
                     line.Add(words[i]);
                     if (i == words.Count - 1 || (param.HasParticiple && words[i].wp == "p"))
                     {

@@ -245,6 +245,7 @@ namespace DazzleUI2.Demo.ifly
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                audio.Close();
                 // Any exception is printed and reported as false.
                 return false;
             }
@@ -307,6 +308,10 @@ namespace DazzleUI2.Demo.ifly
             if (_s2tParam.DistinguishSpeaker)
             {
                 param.Add("has_seperate", "true");
+            }
+            if (_s2tParam.SelectedLanguage == "英文")
+            {
+                param.Add("language", "en");
             }
             // keywords are sent only when they are not blank.
             if (!string.IsNullOrWhiteSpace(_s2tParam.Keywords))

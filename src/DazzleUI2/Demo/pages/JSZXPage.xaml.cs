@@ -233,8 +233,8 @@ namespace DazzleUI2.Demo.pages
         private void GetResult()
         {
             // This polls every 15 seconds and only queries files still marked "转写中...". The loop
-            // ends only when every file in _li reads "转写完成". A file that ends in "转写失败" or "加载失败"
-            // never reaches that status, so the loop keeps running.
+            // ends when no file in _li reads "转写中..." any more, whether it ended in "转写完成",
+            // "转写失败" or "加载失败".
             while (this._status == S2TStatus.S2Ting)
             {
                 Thread.Sleep(15000);
@@ -246,7 +246,7 @@ namespace DazzleUI2.Demo.pages
                         string data = LfasrSDKUtil.GetS2TResult(vfi);
                         this.ForResult(vfi, data);
                     }
-                    if (!"转写完成".Equals(vfi.Status))
+                    if ("转写中...".Equals(vfi.Status))
                     {
                         hasEnd = false;
                     }

@@ -190,6 +190,23 @@ namespace DazzleUI2.Demo.pages
         /// <param name="vfi">语音文件信息</param>
         void get2TextStatus(util.VoiceFileInfo vfi)
         {
+            // 人工精转的任务号是订单的 objectKey1，结果向服务器查询，完成后下载文稿，同 PersonPage。
+            if ("人工精转".Equals(vfi.type))
+            {
+                Dictionary<string, string> parmMap = new Dictionary<string, string>();
+                parmMap.Add("id", vfi.Taskid);
+                Model.TaskTransfer taskTransfer = Newtonsoft.Json.JsonConvert.DeserializeObject<Model.TaskTransfer>(alibaba.api.ApiUtil.post("/taskTransferController/selectByObectKey1", parmMap));
+                if ("完成".Equals(taskTransfer.status))
+                {
+                    vfi.Status = "转写完成";
+                    PersonPage.saveResult(vfi, taskTransfer);
+                }
+                else
+                {
+                    MessageBox.Show("处理中，请稍后");
+                }
+                return;
+            }
             string result = ifly.LfasrSDKUtil.GetS2TResult(vfi);
             ForResult(vfi, result);
         }

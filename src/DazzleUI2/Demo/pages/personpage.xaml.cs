@@ -267,7 +267,7 @@ namespace DazzleUI2.Demo.pages
             return "";
         }
 
-        private void saveResult(VoiceFileInfo vfi, TaskTransfer taskTransfer)
+        internal static void saveResult(VoiceFileInfo vfi, TaskTransfer taskTransfer)
         {
             // The transcript is saved next to the recording. openDocBtn_Click looks for this same
             // name.

@@ -26,6 +26,9 @@ namespace DazzleUI2.Demo.Tests
             string temp = Path.Combine(dir, "temp", "stereotemp.wav");
             FFmpegUtil.Convert(wav, temp, 16000, 16, 1, false);
             Assert.True(FFmpegUtil.IsWaveFormat(temp, 16000, 16, 1));
+            string mp3 = Path.Combine(dir, "temp", "stereotemp.mp3");
+            FFmpegUtil.Convert(wav, mp3, 16000, 16, 1, false);
+            Assert.Equal("ID3", Encoding.ASCII.GetString(File.ReadAllBytes(mp3), 0, 3));
 
             string part = Path.Combine(dir, "temp", "0-0-1.wav");
             FFmpegUtil.GetSegment(temp, part, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(2.5), false);

@@ -734,9 +734,6 @@ namespace DazzleUI2.Demo
             //when you click print
             if (prntDlg.ShowDialog() == true)
             {             
-                // Printing runs twice when confirmed: once as the editor's visual, then as the
-                // paginated document.
-                prntDlg.PrintVisual(this.Editor, "printing as visual");              
                 prntDlg.PrintDocument(((IDocumentPaginatorSource)this.Editor.Document).DocumentPaginator, "printing as paginator");
             }           
         }

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 
 namespace DemoRichText.Model
 {
@@ -440,7 +441,14 @@ namespace DemoRichText.Model
         /// <param name="rtbInfo"></param>
         public override void SetFormat(RichTextBox rtbInfo)
         {
-
+            Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
+            dialog.Filter = "图片|*.jpg;*.jpeg;*.png;*.bmp;*.gif";
+            if (dialog.ShowDialog() == true)
+            {
+                Image image = new Image();
+                image.Source = new BitmapImage(new Uri(dialog.FileName));
+                new InlineUIContainer(image, rtbInfo.CaretPosition);
+            }
             rtbInfo.Focus();
         }
     }

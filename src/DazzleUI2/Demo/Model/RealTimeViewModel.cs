@@ -36,6 +36,7 @@ namespace DazzleUI2.Demo.Model
         private WaveOutEvent waveOut;
         private BufferedWaveProvider playBuffer;
         private DateTime openedTime;
+        private bool capturing;
         private TimeSpan sent;
         private int srtIndex;
 
@@ -137,19 +138,28 @@ namespace DazzleUI2.Demo.Model
         }
 
         /// <summary>
-        /// Stops the capture; the end mark follows the last audio.
+        /// Stops the capture; the end mark follows the last audio. When the socket failed or closed
+        /// before it opened, the capture never started and no RecordingStopped comes, so what Start
+        /// made is released here and a new run can start.
         /// </summary>
         public void Stop()
         {
-            if (waveIn != null)
+            if (waveIn != null && capturing)
             {
                 waveIn.StopRecording();
+            }
+            else if (waveIn != null)
+            {
+                websocket.Close();
+                Release();
+                post(() => OnPropertyChanged("IsRunning"));
             }
         }
 
         private void Websocket_Opened(object sender, EventArgs e)
         {
             openedTime = DateTime.Now;
+            capturing = true;
             waveIn.StartRecording();
         }
 
@@ -190,6 +200,26 @@ namespace DazzleUI2.Demo.Model
             {
                 websocket.Close();
             }
+            string recorded = Release();
+            post(() =>
+            {
+                if (recorded != null)
+                {
+                    Recordings.Add(new VoiceFileInfo { Path = recorded, Name = Path.GetFileName(recorded) });
+                }
+                Settings.Default.s2tNum++;
+                Settings.Default.Save();
+                Message = "转写结束";
+                OnPropertyChanged("IsRunning");
+            });
+        }
+
+        /// <summary>
+        /// Disposes the capture, playback and writer of a run; returns the recording's file, or null.
+        /// </summary>
+        private string Release()
+        {
+            capturing = false;
             waveIn.Dispose();
             waveIn = null;
             if (waveOut != null)
@@ -205,17 +235,7 @@ namespace DazzleUI2.Demo.Model
                 writer.Dispose();
                 writer = null;
             }
-            post(() =>
-            {
-                if (recorded != null)
-                {
-                    Recordings.Add(new VoiceFileInfo { Path = recorded, Name = Path.GetFileName(recorded) });
-                }
-                Settings.Default.s2tNum++;
-                Settings.Default.Save();
-                Message = "转写结束";
-                OnPropertyChanged("IsRunning");
-            });
+            return recorded;
         }
 
         private void Websocket_MessageReceived(object sender, MessageReceivedEventArgs e)

@@ -428,7 +428,7 @@ namespace DazzleUI2.Demo.pages
                 {
                     li.AddRange(PutObjectSample.getResultDorbeMex(voiceFileInfo.Taskid));
                 }
-                else if ("nls-service-multi-domain".Equals(appKeyAli))
+                else if ("nls-service-multi-domain".Equals(appKeyAli) || "nls-service-telephone8khz".Equals(appKeyAli))
                 {
                     // Segment results are appended in segment order. The index lets `getResult`
                     // place each hour's text at its offset.
@@ -506,7 +506,7 @@ namespace DazzleUI2.Demo.pages
                     string sendtaskId = PutObjectSample.sendFileDorbeMex(appKeyAli, uri.AbsoluteUri, (int)voiceFileInfo.Len.TotalSeconds);
                     voiceFileInfo.Taskid = sendtaskId;
                 }
-                else if ("nls-service-multi-domain".Equals(appKeyAli))
+                else if ("nls-service-multi-domain".Equals(appKeyAli) || "nls-service-telephone8khz".Equals(appKeyAli))
                 {
                     var oss = voiceFileInfo.ossid.Split(';');
                     var sendodss = new List<string>();
@@ -596,7 +596,7 @@ namespace DazzleUI2.Demo.pages
                         voiceFileInfo.ossid = PutObjectSample.PutObjectWithHeader(voiceFileInfo.tempPath);
                     }
                 }
-                else if ("nls-service-multi-domain".Equals(appKeyAli))
+                else if ("nls-service-multi-domain".Equals(appKeyAli) || "nls-service-telephone8khz".Equals(appKeyAli))
                 {
                     // One segment is made per started hour. For example, 2h10m gives 3 segments:
                     // 0–60, 60–120 and 120–130 minutes. `Hours` ignores days, but `ChangeFile` has
@@ -610,6 +610,11 @@ namespace DazzleUI2.Demo.pages
                     for (int i = 1; i < segCount+1; i++)
                     {
                         TimeSpan start = TimeSpan.FromMinutes(60 * (i-1));
+                        // Once the trial cut has shortened `Len`, no later segment is made.
+                        if (start.CompareTo(voiceFileInfo.Len) >= 0)
+                        {
+                            break;
+                        }
                         TimeSpan end = TimeSpan.FromMinutes(60 * i);
                         // The last segment is clipped to the real length, so it ends at the end of
                         // the file.

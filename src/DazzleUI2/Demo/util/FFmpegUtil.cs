@@ -9,7 +9,7 @@ namespace DazzleUI2.Demo.util
 {
     /// <summary>
     /// 调用 ffmpeg 程序（exe 旁的 ffmpeg.exe，否则 PATH 上的 ffmpeg）读时长、转格式、截片段。
-    /// isMp3 为 true 时输出 MP3，否则输出 WAV（PCM）。
+    /// GetSegment 的 isMp3 为 true 时输出 MP3，否则输出 WAV（PCM）；Convert 的输出格式随目标文件的扩展名（.mp3 为 MP3）。
     /// </summary>
     class FFmpegUtil
     {
@@ -29,7 +29,7 @@ namespace DazzleUI2.Demo.util
 
         public static void Convert(string input, string output, int sampleRate, int bits, int channels, bool isMp3 = true)
         {
-            Run(string.Format("-y -i \"{0}\" -vn -ar {1} -ac {2} {3} \"{4}\"", input, sampleRate, channels, Format(bits, isMp3), CreateFolder(output)), true);
+            Run(string.Format("-y -i \"{0}\" -vn -ar {1} -ac {2} {3} \"{4}\"", input, sampleRate, channels, Format(bits, output.EndsWith(".mp3", StringComparison.OrdinalIgnoreCase)), CreateFolder(output)), true);
         }
 
         public static void GetSegment(string input, string output, TimeSpan start, TimeSpan end, bool isMp3)

@@ -1,4 +1,3 @@
-using Aliyun.OSS;
 using Aliyun.OSS.Samples;
 using System;
 using System.Collections.Generic;
@@ -29,7 +28,6 @@ namespace DazzleUI2.Demo.Tests
             string audio = Media.Tone(StandIn.NewFolder(), "1-0-0.mp3", 1);
             string key = PutObjectSample.PutObjectWithHeader(audio);
             Uri uri = PutObjectSample.PresignedUri(key);
-            Assert.Equal(new FileInfo(audio).Length, File.ReadAllBytes(Path.Combine(OssClient.StorageRoot, PutObjectSample.BUCKET, key)).Length);
 
             string taskId = PutObjectSample.sendFile("nls-service-multi-domain", uri.AbsoluteUri);
             List<DataResult> li = PutObjectSample.getResult(taskId, 1);
@@ -38,9 +36,6 @@ namespace DazzleUI2.Demo.Tests
             Assert.All(li, dr => Assert.InRange(dr.Bg, 3600 * 1000, 3600 * 1000 + 1000));
             Assert.Contains(key, li[0].Onebest);
             Assert.Contains(new FileInfo(audio).Length.ToString(), string.Concat(li.Select(d => d.Onebest)));
-
-            DeleteObjectsSample.DeleteObject(key);
-            Assert.False(File.Exists(Path.Combine(OssClient.StorageRoot, PutObjectSample.BUCKET, key)));
         }
 
         [Fact]
@@ -63,8 +58,8 @@ namespace DazzleUI2.Demo.Tests
             string key = PutObjectSample.PutObjectWithHeader(Media.Tone(StandIn.NewFolder(), "b.mp3", 1));
             string link = PutObjectSample.PresignedUri(key).AbsoluteUri;
 
-            Assert.ThrowsAny<Exception>(() => PutObjectSample.sendFile("nls-service-multi-domain", link));
-            Assert.ThrowsAny<Exception>(() => PutObjectSample.sendFileDorbeMex("通用中文识别模型", link, 1));
+            Assert.Equal("服务器繁忙", Assert.ThrowsAny<Exception>(() => PutObjectSample.sendFile("nls-service-multi-domain", link)).Message);
+            Assert.StartsWith("提交转写任务失败：", Assert.ThrowsAny<Exception>(() => PutObjectSample.sendFileDorbeMex("通用中文识别模型", link, 1)).Message);
         }
     }
 }

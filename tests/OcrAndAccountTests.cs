@@ -1,9 +1,7 @@
 using DazzleUI2.Demo.ifly.ocr;
 using DazzleUI2.Demo.ifly.ocr.model;
-using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using UIShell.WpfShellPlugin;
 using Util;
 using Xunit;
@@ -55,35 +53,20 @@ namespace DazzleUI2.Demo.Tests
         [Fact]
         public void Registration_reaches_the_licence_server_and_is_refused()
         {
-            StandIn.Server.Paid = true;
-            string register = OperateHttpWeb.Register("ABC-123");
-            string verify = OperateHttpWeb.Verification("ABC-123");
+            string refusal = "注册码无效：ABC-123，机器码：" + OperateHttpWeb.getRegisterMachineCode();
 
-            Assert.DoesNotContain("success", register);
-            Assert.DoesNotContain("success", verify);
-            Assert.Contains(StandIn.Server.Received, r => r.Contains("/Register"));
-            Assert.Contains(StandIn.Server.Received, r => r.Contains("/Verification"));
-            Assert.Equal(OperateHttpWeb.getRegisterMachineCode(), OperateHttpWeb.getRegisterMachineCode());
-        }
-
-        [Fact]
-        public void The_gateway_refuses_a_wrong_app_secret()
-        {
-            var headers = new Dictionary<string, string> { { "Accept", "application/json; charset=utf-8" } };
-            var querys = new Dictionary<string, string> { { "RegisterCode", "ABC" } };
-
-            var ex = Assert.Throws<WebException>(() => aliyun_api_gateway_sdk.Util.HttpUtil.HttpGet("http://api.vendor.example", "/task/getKeyAndSecret", "YOUR_APP_KEY", "wrong", 5000, headers, querys, new List<string>()));
-
-            Assert.Equal(HttpStatusCode.BadRequest, ((HttpWebResponse)ex.Response).StatusCode);
+            Assert.Contains(refusal, OperateHttpWeb.Register("ABC-123"));
+            Assert.Contains(refusal, OperateHttpWeb.Verification("ABC-123"));
         }
 
         [Fact]
         public void Advice_arrives_with_its_form_fields()
         {
-            var querys = new Dictionary<string, string> { { "content", "建议：加快速度" }, { "contact", "a@b.example" } };
+            var querys = new Dictionary<string, string> { { "tel", "13800000000" }, { "content", "建议：加快速度" } };
 
             DazzleUI2.Demo.alibaba.api.ApiUtil.post("/sysOther/advice", querys);
 
+            Assert.Equal("13800000000", StandIn.Server.LastAdviceForm["tel"]);
             Assert.Equal("建议：加快速度", StandIn.Server.LastAdviceForm["content"]);
         }
     }

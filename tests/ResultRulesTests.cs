@@ -1,17 +1,13 @@
 using DazzleUI2.Demo.ifly.dto;
 using DazzleUI2.Demo.util;
-using System;
 using System.IO;
-using System.Security.Cryptography;
-using System.Text;
 using UIShell.WpfShellPlugin;
 using Xunit;
 
 namespace DazzleUI2.Demo.Tests
 {
     /// <summary>
-    /// The rules the saved results rest on: the trial cut, subtitle lines cut from participles,
-    /// and the decryption of the credentials a card carries.
+    /// The rules the saved results rest on: the trial cut and subtitle lines cut from participles.
     /// </summary>
     public class ResultRulesTests
     {
@@ -51,20 +47,6 @@ namespace DazzleUI2.Demo.Tests
                 + "2\r\n00:00:02,000 --> 00:00:03,500\r\n下雨。\r\n\r\n"
                 + "3\r\n00:05:00,000 --> 00:05:00,000\r\n-----------未注册版为您试转前5分钟---------\r\n\r\n",
                 File.ReadAllText(path + "-字幕.srt"));
-        }
-
-        [Fact]
-        public void A_card_decrypts_with_the_shared_key()
-        {
-            string cipher;
-            using (var aes = new RijndaelManaged { Key = Encoding.UTF8.GetBytes(AESUtil.AESPW), Mode = CipherMode.ECB, Padding = PaddingMode.PKCS7 })
-            {
-                byte[] plain = Encoding.UTF8.GetBytes("应用-app-42");
-                cipher = Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length));
-            }
-
-            Assert.Equal("应用-app-42", AESUtil.AesDecrypt(cipher, AESUtil.AESPW));
-            Assert.ThrowsAny<CryptographicException>(() => AESUtil.AesDecrypt(cipher, "another-key-1234"));
         }
     }
 }

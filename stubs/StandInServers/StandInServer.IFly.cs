@@ -17,7 +17,6 @@ namespace StandInServers
 
         private class LfasrTask
         {
-            public long FileLen;
             public int SliceNum;
             public bool HasParticiple;
             public bool Merged;
@@ -27,7 +26,6 @@ namespace StandInServers
         private class MultipartField
         {
             public string Name;
-            public string FileName;
             public byte[] Data;
         }
 
@@ -49,7 +47,6 @@ namespace StandInServers
             if (action == "prepare")
             {
                 LfasrTask created = new LfasrTask();
-                long.TryParse(field("file_len"), out created.FileLen);
                 int.TryParse(field("slice_num"), out created.SliceNum);
                 created.HasParticiple = field("has_participle") == "true";
                 string id = NextId("lfasr");
@@ -105,7 +102,7 @@ namespace StandInServers
 
         /// <summary>
         /// One sentence per slice in slice-id order: "第N段 B 字节", timed as 16 kHz 16-bit mono
-        /// (32 bytes a millisecond). With participles the text carries the filler "嗯" and the words
+        /// (32 bytes a millisecond). With participles the text starts with the filler "嗯，" and the words
         /// (times in 10 ms frames from the sentence start) are listed.
         /// </summary>
         private static JArray LfasrSentences(LfasrTask task)
@@ -130,7 +127,7 @@ namespace StandInServers
                 {
                     string[,] words =
                     {
-                        { "第" + n + "段", "n" }, { "嗯", "s" }, { "，", "p" },
+                        { "嗯", "s" }, { "，", "p" }, { "第" + n + "段", "n" },
                         { slice.Length.ToString(), "n" }, { "字节", "n" }, { "。", "p" }
                     };
                     long frames = (ed - bg) / 10;
@@ -176,7 +173,7 @@ namespace StandInServers
             return Json(new JObject { { "ok", -1 }, { "err_no", errNo }, { "failed", failed }, { "data", null } });
         }
 
-        /// <summary>multipart/form-data fields by name (quotes stripped from name and file name).</summary>
+        /// <summary>multipart/form-data fields by name (quotes stripped from the name).</summary>
         private static Dictionary<string, MultipartField> ParseMultipart(Call c)
         {
             Dictionary<string, MultipartField> fields = new Dictionary<string, MultipartField>();
@@ -227,10 +224,6 @@ namespace StandInServers
                             if (key == "name")
                             {
                                 field.Name = value;
-                            }
-                            else if (key == "filename")
-                            {
-                                field.FileName = value;
                             }
                         }
                     }

@@ -1,10 +1,9 @@
 // Stand-in for the vendor's licence/billing/credential server behind an Alibaba API gateway
 // (api.vendor.example, s2t-service.example), for tests only. The gateway signature of every request
 // is checked; licence routes always refuse; billing and credential routes answer unpaid until a test
-// sets Paid; orders and DorbeMex tasks are kept in memory.
+// sets Paid; DorbeMex tasks are kept in memory.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -14,14 +13,6 @@ namespace StandInServers
     public partial class StandInServer
     {
         private readonly Dictionary<string, string> dorbeMexTasks = new Dictionary<string, string>();
-        private readonly List<Order> orders = new List<Order>();
-
-        private class Order
-        {
-            public int Id;
-            public bool Paid;
-            public JArray Tasks;
-        }
 
         private Reply Vendor(Call c)
         {
@@ -38,13 +29,10 @@ namespace StandInServers
             {
                 case "/Verification":
                 case "/Register":
-                    return Json(new JObject { { "code", "fail" }, { "msg", "注册码无效" }, { "type", "未注册" }, { "endTime", "" } });
-                case "/xfYun/getTime":
-                    return GetTime(c);
+                    // The refusal names the registration code and machine code it was asked about.
+                    return Json(new JObject { { "code", "fail" }, { "msg", "注册码无效：" + c.Param("RegisterCode") + "，机器码：" + c.Param("MachineCode") }, { "type", "未注册" }, { "endTime", "" } });
                 case "/xfYun/getRechargeCardByS2T":
                     return Paid ? Json(LfasrCard()) : Unpaid();
-                case "/getRechargeCardByTask30":
-                    return Paid ? Json(EncryptedCard(IFlyAppId, IFlySecret)) : Unpaid();
                 case "/getKeyAndSecretPublic":
                     if (!Paid)
                     {
@@ -66,16 +54,7 @@ namespace StandInServers
                     LastAdviceForm = c.Params();
                     return Success();
                 case "/finishS2TLog":
-                case "/addS2TLog":
                     return Success();
-                case "/xfYun/rechargeSelf":
-                    return Fail("充值卡无效");
-                case "/ttsOrder/addOrder":
-                    return Paid ? AddOrder(c) : Unpaid();
-                case "/ttsOrder/doPay":
-                    return Paid ? PayOrder(c) : Unpaid();
-                case "/taskTransferController/selectByObectKey1":
-                    return Paid ? SelectTask(c.Param("id")) : Unpaid();
             }
             return new Reply(404, "{\"code\":\"fail\",\"msg\":\"no route " + c.Path + "\"}", "application/json; charset=utf-8");
         }
@@ -139,22 +118,6 @@ namespace StandInServers
             }
         }
 
-        /// <summary>Remaining time, in the order the pages slice it: "seconds" right before "secretKey".</summary>
-        private Reply GetTime(Call c)
-        {
-            int seconds = Paid ? 360000 : 0;
-            return Json(new JObject
-            {
-                { "seconds", seconds },
-                { "secretKey", "" },
-                { "machineSeconds", seconds },
-                { "artificialSeconds", seconds },
-                { "words", 0 },
-                { "tryTimes", 0 },
-                { "userId", c.Param("registerCode") ?? "" }
-            });
-        }
-
         /// <summary>Card for the long-audio API: plain appId, ts and the iFly signa for them.</summary>
         private JObject LfasrCard()
         {
@@ -198,74 +161,6 @@ namespace StandInServers
                 return Json(new JObject { { "id", taskId }, { "status", "FAILED" } });
             }
             return Json(new JObject { { "id", taskId }, { "status", "SUCCEED" }, { "result", parts } });
-        }
-
-        /// <summary>addOrder: jsonStr is the TaskTransfer array; the reply carries the order id.</summary>
-        private Reply AddOrder(Call c)
-        {
-            Order order = new Order();
-            order.Id = orders.Count + 1;
-            order.Tasks = JArray.Parse(c.Param("jsonStr") ?? "[]");
-            foreach (JObject task in order.Tasks.OfType<JObject>())
-            {
-                task["status"] = "待支付";
-            }
-            orders.Add(order);
-            return Json(new JObject
-            {
-                { "id", order.Id },
-                { "userId", c.Param("userId") },
-                { "num", c.Param("num") },
-                { "type", c.Param("type") },
-                { "subject", c.Param("subject") },
-                { "seconds", c.Param("seconds") }
-            });
-        }
-
-        /// <summary>
-        /// doPay: the order's tasks finish at once; each gets a result document, computed from the
-        /// task and its uploaded object, served at http://www.vendor.example/files/KEY.doc.
-        /// </summary>
-        private Reply PayOrder(Call c)
-        {
-            Order order = orders.FirstOrDefault(o => o.Id.ToString() == c.Param("id"));
-            if (order == null)
-            {
-                return Fail("订单不存在");
-            }
-            order.Paid = true;
-            foreach (JObject task in order.Tasks.OfType<JObject>())
-            {
-                string key = (string)task["objectKey1"] ?? "";
-                string name = key + ".doc";
-                if (!Files.ContainsKey(name))
-                {
-                    Files[name] = Encoding.UTF8.GetBytes(OrderDocument(task, key));
-                }
-                task["status"] = "完成";
-                task["result"] = "http://www.vendor.example/files/" + Uri.EscapeDataString(name);
-            }
-            return Success();
-        }
-
-        private string OrderDocument(JObject task, string key)
-        {
-            string text = "人工精转结果\r\n文件：" + (string)task["filename"] + "\r\n时长：" + (string)task["seconds"] + " 秒\r\n";
-            string found = Directory.Exists(OssRoot)
-                ? Directory.GetDirectories(OssRoot).Select(b => Path.Combine(b, key)).FirstOrDefault(File.Exists)
-                : null;
-            return text + (found == null ? "对象 " + key + " 未上传\r\n" : "对象 " + key + " 共 " + new FileInfo(found).Length + " 字节\r\n");
-        }
-
-        /// <summary>selectByObectKey1: the TaskTransfer with that objectKey1.</summary>
-        private Reply SelectTask(string objectKey1)
-        {
-            JObject task = orders.SelectMany(o => o.Tasks.OfType<JObject>()).LastOrDefault(t => (string)t["objectKey1"] == objectKey1);
-            if (task == null)
-            {
-                return Json(new JObject { { "objectKey1", objectKey1 }, { "status", "不存在" } });
-            }
-            return Json(task);
         }
 
         private static Reply Unpaid()

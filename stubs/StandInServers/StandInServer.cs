@@ -1,6 +1,6 @@
 // Stand-in for the outside HTTP servers the program calls (the vendor's licence/billing/credential
-// server behind an Alibaba API gateway, iFly's long-audio and OCR APIs, Alibaba's file transcription
-// and the OSS object downloads), for tests only. One HttpListener on http://*:PORT/ is the HTTP proxy
+// server behind an Alibaba API gateway, iFly's long-audio and OCR APIs and Alibaba's file
+// transcription), for tests only. One HttpListener on http://*:PORT/ is the HTTP proxy
 // the tests name in http_proxy, so every request arrives with an absolute URI and is dispatched on
 // its host and path.
 using System;
@@ -149,10 +149,6 @@ namespace StandInServers
         private Reply Dispatch(Call c)
         {
             string host = c.Host;
-            if (c.Method == "CONNECT")
-            {
-                return new Reply(502, "https is not served by the stand-in", "text/plain; charset=utf-8");
-            }
             if (host == "api.vendor.example" || host == "s2t-service.example")
             {
                 return Vendor(c);
@@ -173,10 +169,6 @@ namespace StandInServers
             {
                 return Transcription(c);
             }
-            if (host.EndsWith("aliyuncs.com", StringComparison.Ordinal))
-            {
-                return Oss(c);
-            }
             return new Reply(404, "no stand-in for " + host + c.Path, "text/plain; charset=utf-8");
         }
 
@@ -191,34 +183,6 @@ namespace StandInServers
                 return new Reply(200, bytes, "application/octet-stream");
             }
             return new Reply(404, "no such file", "text/plain; charset=utf-8");
-        }
-
-        /// <summary>
-        /// GET of a presigned OSS URI http://BUCKET.oss-REGION.aliyuncs.com/KEY?Expires=..: the file
-        /// OssRoot/BUCKET/KEY; 403 once Expires (unix seconds) has passed, 404 when missing.
-        /// </summary>
-        private Reply Oss(Call c)
-        {
-            string path = OssPath(c.Host, c.Path);
-            if (c.Method != "GET" || path == null)
-            {
-                return new Reply(405, OssError("MethodNotAllowed"), "application/xml");
-            }
-            long expires;
-            if (long.TryParse(c.Param("Expires"), out expires) && expires < UnixSeconds())
-            {
-                return new Reply(403, OssError("AccessDenied"), "application/xml");
-            }
-            if (!File.Exists(path))
-            {
-                return new Reply(404, OssError("NoSuchKey"), "application/xml");
-            }
-            return new Reply(200, File.ReadAllBytes(path), "application/octet-stream");
-        }
-
-        private static string OssError(string code)
-        {
-            return "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Error><Code>" + code + "</Code></Error>";
         }
 
         /// <summary>The stored file an OSS host and path name, or null when the host has no bucket.</summary>

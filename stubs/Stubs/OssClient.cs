@@ -1,7 +1,7 @@
 // Stand-in for the Aliyun OSS SDK's client (the SDK is not served by any registry here).
 // Object storage is outside the program: this replacement keeps each object as the file
 // StorageRoot/bucket/key, and its presigned URI names bucket, key and expiry so that a
-// stand-in server can serve the object back. Only the members the program calls.
+// stand-in server can find the object. Only the members the program calls.
 using System;
 using System.IO;
 

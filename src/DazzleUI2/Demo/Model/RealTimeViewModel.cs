@@ -150,8 +150,8 @@ namespace DazzleUI2.Demo.Model
             }
             else if (waveIn != null)
             {
-                websocket.Close();
                 Release();
+                websocket.Close();
                 post(() => OnPropertyChanged("IsRunning"));
             }
         }

@@ -37,6 +37,11 @@ namespace DazzleUI2.Demo.Tests
             string text = Media.DocText(first + "-文稿-识别结果.doc");
             Assert.Contains("图像 123 字节", text);
             Assert.Contains("图像 45 字节", text);
+
+            string third = Path.Combine(dir, "c.png");
+            File.WriteAllBytes(third, new byte[] { 0xFB, 0xFF, 0xBF, 0xF8 }); // Base64 "+/+/+A=="
+            Assert.Contains("图像 4 字节", IFlyOcrUtil.parse(OcrGeneralRequest.Headers(third)).dataStr);
+            Assert.Contains("图像 4 字节", IFlyOcrUtil.parse(OcrHandwritingRequest.Request(third)).dataStr);
         }
 
         [Fact]
@@ -48,6 +53,10 @@ namespace DazzleUI2.Demo.Tests
             Assert.True(OperateHttpWeb.HttpDownload("http://www.vendor.example/files/result.doc", target));
 
             Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(target));
+
+            StandIn.Server.Files["result.doc"] = new byte[] { 5, 6 };
+            Assert.True(OperateHttpWeb.HttpDownload("http://www.vendor.example/files/result.doc", target));
+            Assert.Equal(new byte[] { 5, 6 }, File.ReadAllBytes(target));
         }
 
         [Fact]

@@ -2,10 +2,12 @@ using DazzleUI2.Demo.ifly.util;
 using DazzleUI2.Demo.util;
 using s2t_expert.business;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
+using WpfSplit;
 using Xunit;
 
 namespace DazzleUI2.Demo.Tests
@@ -51,6 +53,18 @@ namespace DazzleUI2.Demo.Tests
             File.WriteAllText(text, "not audio");
             Assert.ThrowsAny<Exception>(() => FFmpegUtil.GetVideoDuration(text));
             Assert.False(FFmpegUtil.IsWaveFormat(text, 16000, 16, 1));
+        }
+
+        [Fact]
+        public void A_long_pause_gives_one_split_point()
+        {
+            var frames = new List<TimeWave>();
+            for (int ms = 100; ms <= 2000; ms += 100)
+            {
+                frames.Add(new TimeWave { MaxValue = ms <= 500 ? 0.5f : 0, TimeSpan = TimeSpan.FromMilliseconds(ms) });
+            }
+
+            Assert.Equal(new[] { TimeSpan.Zero, TimeSpan.FromMilliseconds(1100) }, CommonTools.getSplitPositions(frames));
         }
 
         [Fact]

@@ -562,14 +562,17 @@ namespace Util
 
         public static string OpenReadWithHttps(string URL, string strPostdata, string strEncoding)
         {
-            Encoding encoding = Encoding.Default;
+            Encoding encoding = Encoding.GetEncoding(strEncoding);
             System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(URL);
             request.Method = "post";
             request.Accept = "text/html, application/xhtml+xml, */*";
             request.ContentType = "application/x-www-form-urlencoded";
             byte[] buffer = encoding.GetBytes(strPostdata);
             request.ContentLength = buffer.Length;
-            request.GetRequestStream().Write(buffer, 0, buffer.Length);
+            using (Stream requestStream = request.GetRequestStream())
+            {
+                requestStream.Write(buffer, 0, buffer.Length);
+            }
             using (System.IO.StreamReader reader = new System.IO.StreamReader(((System.Net.HttpWebResponse)request.GetResponse()).GetResponseStream(), Encoding.GetEncoding(strEncoding)))
             {
                 return reader.ReadToEnd();
@@ -588,19 +591,21 @@ namespace Util
 
             try
             {
-                FileStream fs = new FileStream(tempFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
-                System.Net.HttpWebRequest webRequest = System.Net.WebRequest.Create(url) as System.Net.HttpWebRequest;
-                System.IO.Stream s = (webRequest.GetResponse() as System.Net.HttpWebResponse).GetResponseStream();
-
-                byte[] bytes = new byte[1024];
-                int osize = s.Read(bytes, 0, bytes.Length); //返回本次实际读取到的字节数
-                while (osize > 0)
+                using (FileStream fs = new FileStream(tempFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
                 {
-                    fs.Write(bytes, 0, osize);//将字节数据写入一个文件流中
-                    osize = s.Read(bytes, 0, bytes.Length); //返回本次实际读取到的字节数    
+                    System.Net.HttpWebRequest webRequest = System.Net.WebRequest.Create(url) as System.Net.HttpWebRequest;
+                    using (System.IO.Stream s = (webRequest.GetResponse() as System.Net.HttpWebResponse).GetResponseStream())
+                    {
+                        byte[] bytes = new byte[1024];
+                        int osize = s.Read(bytes, 0, bytes.Length); //返回本次实际读取到的字节数
+                        while (osize > 0)
+                        {
+                            fs.Write(bytes, 0, osize);//将字节数据写入一个文件流中
+                            osize = s.Read(bytes, 0, bytes.Length); //返回本次实际读取到的字节数    
+                        }
+                    }
                 }
-                fs.Close();
-                s.Close();
+                File.Delete(path); //已存在则覆盖
                 System.IO.File.Move(tempFile, path);  //下载完成之后重命名文件
 
                 return true;

@@ -133,8 +133,8 @@ namespace WpfSplit
             Single _amplitudes = Single.Parse(Settings.Default.amplitudes);
             List<TimeSpan> _splitPositions = new List<TimeSpan>();
             TimeSpan lastLowSpan = new TimeSpan(0, 0, 0, 0, 0); //静音开始点
-            // The list always starts with zero and ends with the last loud or split time, so it
-            // has at least two entries even for an empty frame list.
+            // The list always starts with zero and ends with the last loud or split time, which is
+            // not added twice.
             _splitPositions.Add(lastLowSpan);
             int temptag = 0;
             foreach (var i in _frames)
@@ -157,7 +157,10 @@ namespace WpfSplit
                     temptag = 0;
                 }
             }
-            _splitPositions.Add(lastLowSpan);
+            if (lastLowSpan != _splitPositions.Last())
+            {
+                _splitPositions.Add(lastLowSpan);
+            }
             return _splitPositions;
         }
         /// <summary>
@@ -175,9 +178,9 @@ namespace WpfSplit
                 DirectoryInfo info = new DirectoryInfo(fullPath);
                 info.Create();
             }
-            // Produces Count + 1 pieces: the head before the first position, one piece per gap,
-            // and a tail from the last position to the end of the source.
-            for (int sp = 0; sp < _splitPositions.Count + 1; sp++)
+            // The list starts with zero, so it produces Count pieces: one per gap and a tail from
+            // the last position to the end of the source.
+            for (int sp = 1; sp < _splitPositions.Count + 1; sp++)
             {
                 // The source is reopened for every piece so each one starts reading from a fresh
                 // stream.
@@ -216,7 +219,7 @@ namespace WpfSplit
                     WaveMixerStream32 mixerStream = new WaveMixerStream32();
                     mixerStream.AddInputStream(wave32);
                     Wave32To16Stream stream = new Wave32To16Stream(mixerStream);
-                    using (LameMP3FileWriter convertedFile = new LameMP3FileWriter(temp.Substring(0, temp.Length - 4) + "//" + (sp + 1) + ".mp3", stream.WaveFormat, LAMEPreset.ABR_32, null))
+                    using (LameMP3FileWriter convertedFile = new LameMP3FileWriter(temp.Substring(0, temp.Length - 4) + "//" + sp + ".mp3", stream.WaveFormat, LAMEPreset.ABR_32, null))
                     {
                         stream.CopyTo(convertedFile);
                     }

@@ -259,7 +259,7 @@ namespace StandInServers
 
         /// <summary>
         /// iFly OCR: X-Appid must be OcrAppId and X-CheckSum md5hex(OcrApiKey + X-CurTime + X-Param);
-        /// the form field image is Base64 (maybe URL-escaped). The one word is "图像 N 字节".
+        /// the form field image is Base64, form-urlencoded ("+" is a space). The one word is "图像 N 字节".
         /// </summary>
         private Reply Ocr(Call c)
         {
@@ -274,8 +274,7 @@ namespace StandInServers
             {
                 return Json(new JObject { { "code", "10105" }, { "desc", "illegal access" }, { "data", "" }, { "sid", sid } });
             }
-            string image = c.Text().Split('&').Where(p => p.StartsWith("image=", StringComparison.Ordinal))
-                .Select(p => Uri.UnescapeDataString(p.Substring("image=".Length))).FirstOrDefault();
+            string image = c.Param("image");
             byte[] bytes;
             try
             {

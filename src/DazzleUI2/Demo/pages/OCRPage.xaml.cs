@@ -122,15 +122,15 @@ namespace DazzleUI2.Demo.pages
         }
 
         /// <summary>
-        /// Timer handler. Each tick that reaches 9 resets the count to 0, so elapsed time grows by
-        /// 1 s per 9 ticks (about 900 ms at a 100 ms interval), and only while loaded or
+        /// Timer handler. Each tick that reaches 10 resets the count to 0, so elapsed time grows by
+        /// 1 s per 10 ticks (1 s at a 100 ms interval), and only while loaded or
         /// recognizing.
         /// </summary>
         void ShowProgress(object sender, EventArgs e)
         {
             times++;
 
-            if (times >= 9)
+            if (times >= 10)
             {
                 times = 0;
                 if (_status == S2TStatus.Loaded || _status == S2TStatus.S2Ting)
@@ -139,7 +139,7 @@ namespace DazzleUI2.Demo.pages
                 }
             }
             // The redraw is queued at SystemIdle so it comes after other pending UI work. It
-            // receives the tick count, which is then 0 through 8.
+            // receives the tick count, which is then 0 through 9.
             Dispatcher.BeginInvoke(new Action(() =>
             {
                 DoShowProgress(times);
@@ -252,7 +252,7 @@ namespace DazzleUI2.Demo.pages
             }
 
             msgTb.Text = timeMsg;
-            // The bar shifts by 3 px per tick, from 24 to 48 as times goes from 0 to 8, and gives
+            // The bar shifts by 3 px per tick, from 24 to 51 as times goes from 0 to 9, and gives
             // a moving effect.
             progressImg.Margin = new Thickness(24 + times * 3, 0, 0, 0);
         }

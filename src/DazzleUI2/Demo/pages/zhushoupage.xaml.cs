@@ -16,15 +16,15 @@ namespace DazzleUI2.Demo.pages
             try
             {
                 Process zsProcess = new Process();
-               // The file name is relative, so the launch depends on the working directory. Any
-               // start failure is swallowed and the page still shows.
+               // The file name is relative, so the launch depends on the working directory. A
+               // start failure is reported in a message box and the page still shows.
                zsProcess.StartInfo.FileName = "s2t_expert.exe";
                 
                 zsProcess.Start();
             }
-            catch
+            catch (System.Exception ex)
             {
-
+                MessageBox.Show("助手启动失败：" + ex.Message);
             }
         }
     }

@@ -55,9 +55,9 @@ namespace DazzleUI2.Demo.ifly.ocr
             // order. The same curTime and X-Param values must go into the headers below.
             string checkSum = Md5(string.Format("{0}{1}{2}", api_key, curTime, xParam));
 
-            // The whole image is read into memory and Base64-encoded.
+            // The whole image is read into memory, Base64-encoded and URL-encoded for the form.
             string abc = Convert.ToBase64String(File.ReadAllBytes(path));
-            string image = "image=" + abc;
+            string image = "image=" + System.Web.HttpUtility.UrlEncode(abc);
 
             HttpWebRequest httpRequest = (HttpWebRequest)HttpWebRequest.Create("http://webapi.xfyun.cn/v1/service/v1/ocr/general");
             httpRequest.Method = "POST";

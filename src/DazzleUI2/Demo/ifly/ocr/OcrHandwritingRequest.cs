@@ -54,7 +54,7 @@ namespace DazzleUI2.Demo.ifly.ocr
             string checkSum = Md5(string.Format("{0}{1}{2}", api_key, curTime, xParam));
 
             string abc = Convert.ToBase64String(File.ReadAllBytes(path));
-            string image = "image=" + abc;
+            string image = "image=" + System.Web.HttpUtility.UrlEncode(abc);
 
             HttpWebRequest httpRequest = (HttpWebRequest)HttpWebRequest.Create("http://webapi.xfyun.cn/v1/service/v1/ocr/handwriting");
             httpRequest.Method = "POST";

@@ -1,7 +1,11 @@
 using DazzleUI2.Demo.ifly.ocr;
 using DazzleUI2.Demo.ifly.ocr.model;
+using ICSharpCode.SharpZipLib.Zip;
+using NPOI.OpenXml4Net.OPC;
+using NPOI.XWPF.UserModel;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UIShell.WpfShellPlugin;
 using Util;
 using Xunit;
@@ -37,6 +41,34 @@ namespace DazzleUI2.Demo.Tests
             string text = Media.DocText(first + "-文稿-识别结果.doc");
             Assert.Contains("图像 123 字节", text);
             Assert.Contains("图像 45 字节", text);
+        }
+
+        [Fact]
+        public void Results_are_appended_to_a_document_saved_uncompressed()
+        {
+            string image = Path.Combine(StandIn.NewFolder(), "a.png");
+            string doc = image + "-文稿-识别结果.doc";
+            OperateSaveFile.save2File(image, "第一段");
+            // the same parts stored uncompressed, as another program may save them: the appended package is shorter
+            using (var zin = new ZipFile(new MemoryStream(File.ReadAllBytes(doc))))
+            using (var zout = new ZipOutputStream(File.Create(doc)))
+            {
+                zout.SetLevel(0);
+                foreach (ZipEntry e in zin)
+                {
+                    zout.PutNextEntry(new ZipEntry(e.Name));
+                    zin.GetInputStream(e).CopyTo(zout);
+                }
+            }
+
+            OperateSaveFile.append2File(image, "第二段");
+
+            // read through the central directory, as word processors read it
+            OPCPackage package = OPCPackage.Open(doc, PackageAccess.READ);
+            string text = string.Join("\n", new XWPFDocument(package).Paragraphs.Select(p => p.Text));
+            package.Revert();
+            Assert.Contains("第一段", text);
+            Assert.Contains("第二段", text);
         }
 
         [Fact]

@@ -88,11 +88,13 @@ namespace DazzleUI2.Demo
 
         private void InitContent()
         {
+            // The draft loads first, so a missing or malformed subtitle file does not leave the
+            // editor empty for the autosave to write over the draft.
+            ShowContentRight();
             _li = ReadDataResult();
             if (_li != null)
             {
                 ShowContent();
-                ShowContentRight();
             }
         }
 
@@ -140,9 +142,15 @@ namespace DazzleUI2.Demo
             }
             catch (Exception ex)
             {
-                // A missing or unreadable draft only reaches the console, so the editor simply
-                // opens empty.
+                // A missing draft only reaches the console, so the editor simply opens empty. A
+                // draft that cannot be read stops the autosave, so it is not written over.
                 Console.WriteLine(ex.Message);
+                if (!(ex is FileNotFoundException))
+                {
+                    saveDataTimer.Stop();
+                    saveDataTimer = null;
+                    MessageBox.Show("草稿读取失败，已停止自动保存：" + ex.Message);
+                }
             }
         }
 
@@ -231,11 +239,11 @@ namespace DazzleUI2.Demo
 
         private void ShowContent()
         {
-            // Sentences that are null or have empty text get no control. The spacers are
-            // TextBlocks, so OfType<DataResultUserControl>() still counts only sentence controls.
+            // Sentences with empty text get a control too, so control i is sentence i. The spacers
+            // are TextBlocks, so OfType<DataResultUserControl>() still counts only sentence controls.
             for (int i = 0; i < _li.Count; i++)
             {
-                if (_li.ElementAt(i) != null && !string.IsNullOrEmpty(_li.ElementAt(i).Onebest))
+                if (_li.ElementAt(i) != null)
                 {
                     TextBlock blockTop = new TextBlock();
                     blockTop.Height = 5;
@@ -263,7 +271,7 @@ namespace DazzleUI2.Demo
         /// </summary>
         private void WaveFormatUserControl_TimeChanged(object sender, TimeEventArgs e)
         {
-            if (_li == null)
+            if (_li == null || _li.Count == 0)
             {
                 return;
             }
@@ -414,12 +422,14 @@ namespace DazzleUI2.Demo
             UTF8Encoding utf8 = new UTF8Encoding(true);
             // FileMode.Truncate needs the file to exist already. It always does here, because the
             // window loaded from it.
-            FileStream fss = new FileStream(fileName, FileMode.Truncate); //创建写入文件
-            StreamWriter sw = new StreamWriter(fss, utf8);
-            sw.Write(strr); //开始写入值
-            sw.Flush();
-            sw.Close();
-            fss.Close();
+            using (FileStream fss = new FileStream(fileName, FileMode.Truncate)) //创建写入文件
+            using (StreamWriter sw = new StreamWriter(fss, utf8))
+            {
+                sw.Write(strr); //开始写入值
+                sw.Flush();
+                sw.Close();
+                fss.Close();
+            }
         }
 
         private void save2File()
@@ -458,17 +468,32 @@ namespace DazzleUI2.Demo
             // ShowDialog returns bool?, and the cast expects a value to be present.
             if ((bool)ofd.ShowDialog())
             {
-                using (FileStream fs = File.Create(ofd.FileName))
+                try
                 {
-                    TextRange range = new TextRange(Editor.Document.ContentStart, Editor.Document.ContentEnd);
-                    string dataFormat = DataFormats.Text;
-                    // The content is written as RTF whichever filter or extension is chosen.
-                    dataFormat = DataFormats.Rtf;
-
-                    //// 执行文本保存
-                    range.Save(fs, dataFormat);
+                    using (FileStream fs = File.Create(ofd.FileName))
+                    {
+                        TextRange range = new TextRange(Editor.Document.ContentStart, Editor.Document.ContentEnd);
+                        string dataFormat = DataFormats.Text;
+                        // The content is written as RTF, but a .docx name gets a Word document of
+                        // the text, a paragraph a line.
+                        dataFormat = DataFormats.Rtf;
+                        if (string.Compare(Path.GetExtension(ofd.FileName), ".docx", true) == 0)
+                        {
+                            var doc = new NPOI.XWPF.UserModel.XWPFDocument();
+                            foreach (string line in range.Text.Split(new[] { "\r\n" }, StringSplitOptions.None))
+                                doc.CreateParagraph().CreateRun().SetText(line);
+                            doc.Write(fs);
+                        }
+                        else
+                            //// 执行文本保存
+                            range.Save(fs, dataFormat);
+                    }
+                    MessageBox.Show("保存成功");
                 }
-                MessageBox.Show("保存成功");
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
             }
 
 
@@ -719,12 +744,11 @@ namespace DazzleUI2.Demo
             if (this.saveDataTimer != null)
             {
                 // The timer is stopped before the last save so that no tick writes after the
-                // window is gone.
+                // window is gone. With no timer (an unreadable draft), closing does not save.
                 this.saveDataTimer.Stop();
                 this.saveDataTimer = null;
+                save2File();
             }
-
-            save2File();
         }
 
         private void bntPrint_Click(object sender, RoutedEventArgs e)

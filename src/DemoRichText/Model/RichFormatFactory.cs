@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -160,11 +161,13 @@ namespace DemoRichText.Model
             {
                 TextSelection textRange = rtbInfo.Selection;
 
-                if (textRange.GetPropertyValue(Inline.TextDecorationsProperty) != null)
+                // Underline on or off; formatting other than text decorations is kept.
+                TextDecorationCollection decorations = textRange.GetPropertyValue(Inline.TextDecorationsProperty) as TextDecorationCollection;
+                if (decorations != null && decorations.Any(d => d.Location == TextDecorationLocation.Underline))
                 {
-                    textRange.ClearAllProperties();
+                    textRange.ApplyPropertyValue(Inline.TextDecorationsProperty, null);
+                    return;
                 }
-
 
                 textRange.ApplyPropertyValue(Inline.TextDecorationsProperty, TextDecorations.Underline);
             }
@@ -194,11 +197,13 @@ namespace DemoRichText.Model
             {
                 TextSelection textRange = rtbInfo.Selection;
 
-                if (textRange.GetPropertyValue(Inline.TextDecorationsProperty) != null)
+                // Strikethrough on or off; formatting other than text decorations is kept.
+                TextDecorationCollection decorations = textRange.GetPropertyValue(Inline.TextDecorationsProperty) as TextDecorationCollection;
+                if (decorations != null && decorations.Any(d => d.Location == TextDecorationLocation.Strikethrough))
                 {
-                    textRange.ClearAllProperties();
+                    textRange.ApplyPropertyValue(Inline.TextDecorationsProperty, null);
+                    return;
                 }
-
 
                 textRange.ApplyPropertyValue(Inline.TextDecorationsProperty, TextDecorations.Strikethrough);
             }
@@ -356,8 +361,9 @@ namespace DemoRichText.Model
             {
                 TextSelection textRange = rtbInfo.Selection;
                 SolidColorBrush blackColor = Brushes.Black;
-                SolidColorBrush value = (SolidColorBrush)textRange.GetPropertyValue(TextElement.ForegroundProperty);
-                if (blackColor.Color.Equals(value.Color))
+                // Mixed colours give no brush, and the selection is made black.
+                SolidColorBrush value = textRange.GetPropertyValue(TextElement.ForegroundProperty) as SolidColorBrush;
+                if (value != null && blackColor.Color.Equals(value.Color))
                 {
                     textRange.ApplyPropertyValue(TextElement.ForegroundProperty, Brushes.Red);
                 }
@@ -392,7 +398,7 @@ namespace DemoRichText.Model
                 SolidColorBrush yellowBackground = Brushes.Yellow;
 
                 var textBackground = textRange.GetPropertyValue(TextElement.BackgroundProperty);
-                SolidColorBrush value = (SolidColorBrush)textBackground;
+                SolidColorBrush value = textBackground as SolidColorBrush;
                 if (value != null)
                 {
                     if (yellowBackground.Color.Equals(value.Color))

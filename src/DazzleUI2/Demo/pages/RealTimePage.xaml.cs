@@ -123,7 +123,7 @@ namespace DazzleUI2.Demo.pages
         {
             try
             {
-                string templeteContent = new StreamReader("docTemplate.xml").ReadToEnd();
+                string templeteContent = File.ReadAllText("docTemplate.xml");
 
                 if (string.IsNullOrEmpty(docName))
                 {

@@ -170,6 +170,7 @@ namespace DazzleUI2.Demo.pages
             }
             this.vfi = vfi;
             _frames.Clear();
+            ClearAllPoints();
             showScale();
 
             Action action = () =>
@@ -230,12 +231,12 @@ namespace DazzleUI2.Demo.pages
             try
             {
                 string tempFile = string.Empty;
-                // The cache file is the audio file name up to its last dot plus "temp.wav", in the
-                // relative temp folder: "C:\a\b.mp3" gives "temp\btemp.wav". Audio files with the
-                // same base name in different folders share one cache file. A name without a dot
-                // throws here, and the catch below ends the load.
+                // The cache file is the audio file name up to its last dot, the hash of the full
+                // path and "temp.wav", in the relative temp folder: "C:\a\b.mp3" gives a name like
+                // "temp\b1a2b3c4dtemp.wav", so files of the same name in different folders keep
+                // their own cache. A name without a dot throws here, and the catch below ends the load.
                 string fileName = vfi.Path.Substring(vfi.Path.LastIndexOf("\\") + 1);
-                tempFile = string.Format("temp\\{0}temp.wav", fileName.Substring(0, fileName.LastIndexOf('.')));
+                tempFile = string.Format("temp\\{0}{1:x}temp.wav", fileName.Substring(0, fileName.LastIndexOf('.')), vfi.Path.GetHashCode());
                 if (!File.Exists(tempFile))//不存在则生成临时WAV，存在就不用再分析一次了，直接用之前的temp文件
                 {
                     this.Dispatcher.BeginInvoke(new Action(() =>
@@ -272,11 +273,12 @@ namespace DazzleUI2.Demo.pages
                         tw.MaxValue = maxV;
                         tw.MinValue = minV;
                         tw.TimeSpan = reader.CurrentTime;
-                        _frames.Add(tw);
-                        // Each point is drawn on the UI thread at idle priority, so the waveform
-                        // appears bit by bit while the file is read.
+                        // Each point is kept and drawn on the UI thread at idle priority, so the
+                        // waveform appears bit by bit while the file is read, and a resize redraws
+                        // only the points kept so far.
                         this.Dispatcher.BeginInvoke(new Action(() =>
                         {
+                            _frames.Add(tw);
                             showValue(tw);
                         }), System.Windows.Threading.DispatcherPriority.SystemIdle);
 
@@ -361,9 +363,9 @@ namespace DazzleUI2.Demo.pages
 
         double SampleToYPosition(float value)
         {
-            // Canvas y grows downward, so positive samples land below the centre. With a 200 px
-            // canvas, yTranslate and yScale are both 100, and 0.5 maps to y 150.
-            return yTranslate + value * yScale;
+            // Canvas y grows downward, so positive samples are subtracted to land above the centre.
+            // With a 200 px canvas, yTranslate and yScale are both 100, and 0.5 maps to y 50.
+            return yTranslate - value * yScale;
         }
 
 

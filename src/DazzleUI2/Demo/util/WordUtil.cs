@@ -122,7 +122,7 @@ namespace DazzleUI2.Demo.util {
             r.SetText(s);
           }
 
-          using (FileStream sw = new FileStream(path, FileMode.OpenOrCreate))
+          using (FileStream sw = new FileStream(path, FileMode.Create))
           {
             document.Write(sw);
             sw.Flush();

@@ -1,8 +1,10 @@
 using Aliyun.OSS.Samples;
+using DazzleUI2.Demo.util;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace DazzleUI2.Demo.Tests
@@ -50,6 +52,19 @@ namespace DazzleUI2.Demo.Tests
 
             Assert.Contains(key, string.Concat(li.Select(d => d.Onebest)));
             Assert.Contains(StandIn.Server.Received, r => r.Contains("/finishS2TLog"));
+        }
+
+        [Fact]
+        public void A_failed_Baidu_task_ends_the_wait()
+        {
+            MyTask.baidu.AccessToken.HOST = "http://aip.baidubce.com";
+            VoiceFileInfo vfi = new VoiceFileInfo { Taskid = "baidu-task", appid = StandIn.Server.AesEncrypt("id"), secret_key = StandIn.Server.AesEncrypt("secret") };
+            List<DataResult> li = new List<DataResult>();
+            Thread poll = new Thread(() => li = PutObjectSample.getResultBaidu(vfi)) { IsBackground = true };
+            poll.Start();
+
+            Assert.True(poll.Join(10000), "still polling a failed task");
+            Assert.Null(li);
         }
 
         [Fact]

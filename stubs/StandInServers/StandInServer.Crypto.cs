@@ -53,7 +53,7 @@ namespace StandInServers
         }
 
         /// <summary>AES-128-ECB-PKCS7 of the UTF-8 text, key the UTF-8 bytes of AesKey, as Base64.</summary>
-        private string AesEncrypt(string text)
+        public string AesEncrypt(string text)
         {
             using (Aes aes = Aes.Create())
             {

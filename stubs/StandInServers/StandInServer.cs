@@ -1,6 +1,6 @@
 // Stand-in for the outside HTTP servers the program calls (the vendor's licence/billing/credential
-// server behind an Alibaba API gateway, iFly's long-audio and OCR APIs and Alibaba's file
-// transcription), for tests only. One HttpListener on http://*:PORT/ is the HTTP proxy
+// server behind an Alibaba API gateway, iFly's long-audio and OCR APIs, Alibaba's file
+// transcription and Baidu's), for tests only. One HttpListener on http://*:PORT/ is the HTTP proxy
 // the tests name in http_proxy, so every request arrives with an absolute URI and is dispatched on
 // its host and path.
 using System;
@@ -164,6 +164,10 @@ namespace StandInServers
             if (host == "webapi.xfyun.cn")
             {
                 return Ocr(c);
+            }
+            if (host == "aip.baidubce.com")
+            {
+                return Baidu(c);
             }
             if (c.Path == "/transcriptions" || c.Path.StartsWith("/transcriptions/", StringComparison.Ordinal))
             {

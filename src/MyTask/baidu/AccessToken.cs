@@ -21,6 +21,11 @@ namespace MyTask.baidu
         public static String TOKEN = "YOUR_ACCESS_TOKEN";
 
         /// <summary>
+        /// Baidu's API host; the token and the transcription addresses are under it.
+        /// </summary>
+        public static String HOST = "https://aip.baidubce.com";
+
+        /// <summary>
         ///获得access_token
         /// </summary>
         /// <returns></returns>
@@ -54,7 +59,7 @@ namespace MyTask.baidu
                 // They are decrypted only here.
                 API_KEY = AESUtil.AesDecrypt(API_KEY, AESUtil.AESPW);
                 SECRET_KEY = AESUtil.AesDecrypt(SECRET_KEY, AESUtil.AESPW); ;
-                String url = "https://aip.baidubce.com/oauth/2.0/token";
+                String url = HOST + "/oauth/2.0/token";
                 HttpClient client = new HttpClient();
                 //增加post请求选项
                 var values = new List<KeyValuePair<string, string>>();

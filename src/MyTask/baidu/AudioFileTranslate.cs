@@ -25,7 +25,7 @@ namespace MyTask.baidu
             try
             {
 
-                String requestUrl = "https://aip.baidubce.com/rpc/2.0/aasr/v1/create?access_token=";
+                String requestUrl = AccessToken.HOST + "/rpc/2.0/aasr/v1/create?access_token=";
                 String access_token = AccessToken.getAccessToken(voiceFileInfo, registerCode);
                 requestUrl = requestUrl + access_token;
 
@@ -63,7 +63,7 @@ namespace MyTask.baidu
             try
             {
 
-                String requestUrl = "https://aip.baidubce.com/rpc/2.0/aasr/v1/query?access_token=";
+                String requestUrl = AccessToken.HOST + "/rpc/2.0/aasr/v1/query?access_token=";
                 // A null registerCode works only if createTask already stored credentials on
                 // voiceFileInfo.
                 String access_token = AccessToken.getAccessToken(voiceFileInfo, null);
@@ -79,12 +79,13 @@ namespace MyTask.baidu
                 string bodyJson = JsonConvert.SerializeObject(body);
                 List<DataResult> dataresultList = null;
                 string result = "Running";
-                // result is never reassigned, so the loop ends only on Success or on an exception.
+                // result takes each reply's status, so the loop ends once the task is no longer
+                // Running (Failure returns null) or on an exception.
                 while ("Running".Equals(result))
                 {
-                    // The sleep comes before each request, so even a finished task waits 10
-                    // seconds.
-                    Thread.Sleep(10000);
+                    // The sleep comes before each request, so even a finished task waits
+                    // POLL_INTERVAL (10 seconds).
+                    Thread.Sleep(Aliyun.OSS.Samples.PutObjectSample.POLL_INTERVAL);
                     //直接发送请求
                     var res = client.PostAsync(requestUrl, new StringContent(bodyJson));
 
@@ -99,6 +100,7 @@ namespace MyTask.baidu
                         var taskJson = (ja.ElementAt(i) as JObject).ToString();
                         baidu = JsonConvert.DeserializeObject<Result4Baidu>(taskJson);
                     }
+                    result = baidu.task_status;
                     if ("Success".Equals(baidu.task_status))
                     {
                         dataresultList = new List<DataResult>();

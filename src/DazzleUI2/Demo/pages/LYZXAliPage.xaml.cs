@@ -152,10 +152,10 @@ namespace DazzleUI2.Demo.pages
        private void ShowProgress(object sender, EventArgs e)
         {
             times++;
-            // The timer ticks every 100 ms, so `times` cycles through 0 to 8. Each full cycle adds
+            // The timer ticks every 100 ms, so `times` cycles through 0 to 9. Each full cycle adds
             // one second to the elapsed time, and only while files are loaded or being
             // transcribed. Conversion and upload time is never counted.
-            if (times >= 9)
+            if (times >= 10)
             {
                 times = 0;
                 if (_status == S2TStatus.Loaded || _status == S2TStatus.S2Ting)
@@ -256,7 +256,7 @@ namespace DazzleUI2.Demo.pages
                     break;
             }
             msgTb.Text = msg;
-            // This places the moving bar at 24 to 48 px, from `times` 0 to 8, which gives the
+            // This places the moving bar at 24 to 51 px, from `times` 0 to 9, which gives the
             // small back-and-forth motion on each tick.
             progressImg.Margin = new Thickness(24 + times * 3, 0, 0, 0);
         }
@@ -381,6 +381,7 @@ namespace DazzleUI2.Demo.pages
 
                 // The telephone model needs 8 kHz, 16-bit mono. All the other models check for 16
                 // kHz. A file already in the required format is uploaded as it is.
+                voiceFileInfo.tempPath = voiceFileInfo.Path;
                 if ("nls-service-telephone8khz".Equals( appKeyAli))
                 {
                     if (!FFmpegUtil.IsWaveFormat(voiceFileInfo.Path, 8000, 16, 1))
@@ -417,11 +418,11 @@ namespace DazzleUI2.Demo.pages
             try
             {
 
-                // An empty task id means the file was never submitted. Returning false stops
-                // result collection for the remaining files.
+                // An empty task id means the file was never submitted. The error below stops the
+                // timer and result collection for the remaining files.
                 if (string.IsNullOrWhiteSpace(voiceFileInfo.Taskid))
                 {
-                    return false;
+                    throw new Exception("未提交转写任务");
                 }
                 List<DataResult> li = new List<DataResult>();
                 if ("通用中文识别模型".Equals(appKeyAli) || "通用英文识别模型".Equals(appKeyAli))
@@ -740,6 +741,7 @@ namespace DazzleUI2.Demo.pages
             }
             catch (Exception msg)
             {
+                _li.Clear();
                 MessageBox.Show(string.Format("Not a supported input file ({0})", msg.Message));
                 try
                 {
@@ -853,10 +855,9 @@ namespace DazzleUI2.Demo.pages
                 EditWindow win = new EditWindow(curVM);
                 win.ShowDialog();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
-                 
+                MessageBox.Show("出错了。" + ex.Message);
             }
 
         }

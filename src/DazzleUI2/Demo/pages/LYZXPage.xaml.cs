@@ -44,6 +44,10 @@ namespace DazzleUI2.Demo.pages
         /// chunks, so a segment or chunk already under way still finishes.
         /// </summary>
         private bool _ForceStop = false;
+        /// <summary>
+        /// The worker of the last run; a stopped run still finishes its current file.
+        /// </summary>
+        private IAsyncResult running;
 
         /// <summary>
         /// The native entry point is "speech_to_text" although the managed name reads
@@ -98,6 +102,11 @@ namespace DazzleUI2.Demo.pages
         /// </summary>
         private CountdownEvent countdownEvent;
         /// <summary>
+        /// Set when the socket fails or the audio cannot be read; the streamed file then counts as
+        /// failed.
+        /// </summary>
+        private bool websocketFailed;
+        /// <summary>
         /// The file currently being streamed. The socket callbacks and SendAudioData have no
         /// parameter for it and read it from here.
         /// </summary>
@@ -122,6 +131,11 @@ namespace DazzleUI2.Demo.pages
         private void chooseFilesBtn_Click(object sender, RoutedEventArgs e)
         {
 
+            if (running != null && !running.IsCompleted)
+            {
+                MessageBox.Show("请等待当前文件转写结束");
+                return;
+            }
             try
             {
                 string[] files = WpfSplit.CommonTools.chooseFile();
@@ -208,6 +222,11 @@ namespace DazzleUI2.Demo.pages
 
         private void start()
         {
+            if (running != null && !running.IsCompleted)
+            {
+                MessageBox.Show("请等待当前文件转写结束");
+                return;
+            }
             // The same rule is checked on the radio buttons, but there it only warns; this is
             // where streaming in Cantonese or English is actually blocked.
             if (session_begin_params.Equals("sub = iat, domain = iat, language = zh_cn, accent = cantonese, sample_rate = 16000, result_type = plain, result_encoding = gb2312") && SplitType.Stream == splitType)
@@ -287,7 +306,7 @@ namespace DazzleUI2.Demo.pages
                     Settings.Default.Save();
                 }), DispatcherPriority.SystemIdle);
             };
-            action.BeginInvoke(null, null);
+            running = action.BeginInvoke(null, null);
         }
 
         /// <summary>
@@ -381,7 +400,7 @@ namespace DazzleUI2.Demo.pages
             {
                 // A WAV file is used as-is only when it is already 16000 Hz, 16-bit and mono, the
                 // rate named in session_begin_params.
-                if (FFmpegUtil.IsWaveFormat(vfi.tempPath, 16000, 16, 1))
+                if (FFmpegUtil.IsWaveFormat(vfi.Path, 16000, 16, 1))
                 {
                     vfi.tempPath = vfi.Path;
 
@@ -742,6 +761,7 @@ namespace DazzleUI2.Demo.pages
             voiceFileInfo_ = vfi;
             // One pending signal. The first Closed or Error event wakes the Wait below.
             countdownEvent = new CountdownEvent(1);
+            websocketFailed = false;
             string appId = ConfigMy.APPID;
             string secretKey = ConfigMy.SECRET_KEY;
             // The credentials for the online service come from the recharge card, requested for
@@ -770,9 +790,8 @@ namespace DazzleUI2.Demo.pages
             // Blocks the worker thread until the socket closes or fails. Sending happens on a
             // separate thread started in Websocket_Opened.
             countdownEvent.Wait();
-            // The result is true once the wait ends, whether the socket closed normally or with an
-            // error.
-            return true;
+            // The result is false when the socket failed or the audio could not be read.
+            return !websocketFailed;
         }
 
         private void showError(String v)
@@ -818,6 +837,7 @@ namespace DazzleUI2.Demo.pages
         {
             try
             {
+                websocketFailed = true;
                 if (countdownEvent != null)
                 {
                     countdownEvent.Signal();
@@ -857,7 +877,11 @@ namespace DazzleUI2.Demo.pages
             }
             catch (Exception ex)
             {
-                throw;
+                // Closing the socket raises Closed, which releases the waiting worker.
+                websocketFailed = true;
+                showError("出错了：" + ex.Message);
+                websocket.Close();
+                return;
             }
 
             long bytesLeft = fs.Length;
@@ -902,6 +926,7 @@ namespace DazzleUI2.Demo.pages
                     {
                         Console.WriteLine("error time interval: " + l + " ms");
                     }
+                    time = lt;
                 }
                 // The progress and the trial limit assume each chunk holds 40 ms of audio,
                 // whatever CHUNCKED_SIZE actually contains.

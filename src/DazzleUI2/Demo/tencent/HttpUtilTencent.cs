@@ -140,8 +140,11 @@ namespace DazzleUI2.Demo.tencent
                 request.Headers.Add("Authorization", sign);
                 // 33 × 1000 ms gives a 33-second timeout.
                 request.Timeout = 33*1000;
-                request.GetRequestStream().Write(bytes, 0, bytes.Length);
-                request.GetRequestStream().Flush();
+                using (Stream stream = request.GetRequestStream())
+                {
+                    stream.Write(bytes, 0, bytes.Length);
+                    stream.Flush();
+                }
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 
                 String responseContent = String.Empty;

@@ -61,10 +61,12 @@ namespace DazzleUI2.Demo.alibaba.utils
             request.Timeout = 33000;
             byte[] data = Encoding.UTF8.GetBytes(body);
 
-            // Both calls return the same request stream; the body must be written before
-            // GetResponse.
-            request.GetRequestStream().Write(data, 0, data.Length);
-            request.GetRequestStream().Flush();
+            // The body must be written, and its stream closed, before GetResponse.
+            using (Stream stream = request.GetRequestStream())
+            {
+                stream.Write(data, 0, data.Length);
+                stream.Flush();
+            }
 
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             String responseMessage = string.Empty;

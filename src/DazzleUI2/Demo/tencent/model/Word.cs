@@ -3,14 +3,13 @@ using System;
 namespace DazzleUI2.Demo.tencent.model
 {
 	/// <summary>
-	/// Members are private, and Newtonsoft.Json fills only public members by default, so these keep
-	/// their defaults.
+	/// One word of a result segment's word_list, with its times.
 	/// </summary>
 	public class Word
 	{
-		String word { get; set; }
-		int start_time { get; set; }
-		int end_time { get; set; }
-		int stable_flag { get; set; }
+		public String word { get; set; }
+		public int start_time { get; set; }
+		public int end_time { get; set; }
+		public int stable_flag { get; set; }
 	}
 }

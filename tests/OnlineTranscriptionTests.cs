@@ -3,6 +3,7 @@ using DazzleUI2.Demo.ifly.dto;
 using DazzleUI2.Demo.util;
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UIShell.WpfShellPlugin;
 using Xunit;
@@ -98,6 +99,38 @@ namespace DazzleUI2.Demo.Tests
 
             Assert.StartsWith("fail:任务失败：", data);
             Assert.Contains("26601", data);
+        }
+
+        [Fact]
+        public void The_one_call_run_prints_the_transcript_or_the_task_failure_and_frees_the_file()
+        {
+            StandIn.Server.Paid = true;
+            string done = NewFile(1).Path;
+            string failed = NewFile(1).Path;
+            StandIn.Server.FailTasks.Add(failed);
+            // As at start, before any other job has set the SDK's current file and options.
+            typeof(LfasrSDKUtil).GetField("_vfi", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(LfasrSDKUtil).GetField("_s2tParam", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            StringWriter output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                foreach (string path in new[] { done, failed })
+                {
+                    Thread run = new Thread(() => LfasrSDKUtil.SendS2T(path, "appid", "secret")) { IsBackground = true };
+                    run.Start();
+                    Assert.True(run.Join(20000));
+                    new FileStream(path, FileMode.Open, FileAccess.Write, FileShare.None).Close();
+                }
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("转写结果: [{", output.ToString());
+            Assert.Contains("任务失败", output.ToString());
+            Assert.Contains("26601", output.ToString());
         }
 
         [Fact]

@@ -51,6 +51,10 @@ namespace StandInServers
                 created.HasParticiple = field("has_participle") == "true";
                 string id = NextId("lfasr");
                 lfasrTasks[id] = created;
+                if (FailTasks.Contains(field("file_name")))
+                {
+                    FailTasks.Add(id);
+                }
                 return LfasrOk(id);
             }
             LfasrTask task;

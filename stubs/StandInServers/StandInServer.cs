@@ -51,7 +51,7 @@ namespace StandInServers
         /// <summary>Documents served at http://www.vendor.example/files/NAME (NAME unescaped).</summary>
         public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
 
-        /// <summary>iFly long-audio task ids whose getProgress reports a failed task.</summary>
+        /// <summary>iFly long-audio task ids (or file_name of the prepare) whose getProgress reports a failed task.</summary>
         public HashSet<string> FailTasks { get; } = new HashSet<string>();
 
         /// <summary>One "METHOD host path" line per request, in arrival order.</summary>

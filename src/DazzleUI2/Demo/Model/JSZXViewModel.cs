@@ -136,13 +136,27 @@ namespace DazzleUI2.Demo.Model
             _status = S2TStatus.LoadingFile;
 
             // Runs on a thread-pool thread. The order matters: every conversion finishes before
-            // any submission, and every submission before any result fetch.
-            new Action(() =>
+            // any submission, and every submission before any result fetch. When it ends, both
+            // commands are enabled again on the UI thread and an error is shown.
+            Action work = () =>
             {
                 TransferFormat();
                 SendS2t();
                 GetResult();
-            }).BeginInvoke(null, null);
+            };
+            work.BeginInvoke(ar => Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                ChooseFileCommand.IsEnabled = true;
+                TranslateCommand.IsEnabled = true;
+                try
+                {
+                    work.EndInvoke(ar);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("转写失败：" + ex.Message);
+                }
+            })), null);
         }
 
         /// <summary>
@@ -192,7 +206,7 @@ namespace DazzleUI2.Demo.Model
             string path = vfi.Path.ToLower();
             if (path.EndsWith(".wav")
                         || path.EndsWith(".flac")
-                        || path.EndsWith("mp3")
+                        || path.EndsWith(".mp3")
                         || path.EndsWith(".opus")
                         || path.EndsWith(".m4a")
                         )
@@ -204,9 +218,9 @@ namespace DazzleUI2.Demo.Model
 
         private void DoTransferFormat(VoiceFileInfo vfi)
         {
-            // Resolved against the working directory, e.g. "talk.mov" becomes "temp\talktemp.mp3".
-            // Name must contain a dot, or Substring throws.
-            vfi.tempPath = string.Format("temp\\{0}temp.mp3",vfi.Name.Substring(0,vfi.Name.LastIndexOf('.')));
+            // Resolved against the working directory, e.g. "talk.mov" first in the list becomes
+            // "temp\talktemp0.mp3".
+            vfi.tempPath = string.Format("temp\\{0}temp{1}.mp3", Path.GetFileNameWithoutExtension(vfi.Name), VoiceFiles.IndexOf(vfi));
             FFmpegUtil.Convert(vfi.Path, vfi.tempPath, 16000, 16, 1, false);
         }
 
@@ -278,6 +292,8 @@ namespace DazzleUI2.Demo.Model
             }
             catch (Exception ex)
             {
+                ChooseFileCommand.IsEnabled = true;
+                TranslateCommand.IsEnabled = false;
                 MessageBox.Show($"Not a supported input file ({ex.Message})");
                 try
                 {

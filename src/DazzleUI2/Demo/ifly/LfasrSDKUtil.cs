@@ -72,11 +72,14 @@ namespace DazzleUI2.Demo.ifly
 
         /// <summary>
         /// Runs a whole job in one call: prepare, upload every slice, merge, then poll every two
-        /// seconds until the progress status is 9, and print the result. Errors are printed, not
-        /// rethrown.
+        /// seconds until the progress status is 9, and print the result; a failed task or progress
+        /// query ends the run. Errors are printed, not rethrown. Credentials come from
+        /// getBaseAuthParam, so appid and secret_key are not used.
         /// </summary>
         public static void SendS2T(string filePath, string appid, string secret_key)
         {
+            _vfi = new VoiceFileInfo { Path = filePath, tempPath = filePath, Len = FFmpegUtil.GetVideoDuration(filePath) };
+            _s2tParam = new S2TParam();
             FileStream audio = new FileStream(filePath, FileMode.Open);
             try
             {
@@ -126,6 +129,11 @@ namespace DazzleUI2.Demo.ifly
                     {
                         int errId = apiResultDto.err_no;
                         String data = apiResultDto.data;
+                        if (errId != 0)
+                        {
+                            Console.WriteLine("任务失败：" + JsonConvert.SerializeObject(apiResultDto));
+                            return;
+                        }
                         if (JsonConvert.DeserializeObject<ProgressStatus>(data).Status == 9)
                         {
                             Console.WriteLine("ddddddd");
@@ -136,6 +144,7 @@ namespace DazzleUI2.Demo.ifly
                     else
                     {
                         Console.WriteLine("获取任务进度失败！");
+                        return;
                     }
                 }
 
@@ -153,6 +162,10 @@ namespace DazzleUI2.Demo.ifly
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+            }
+            finally
+            {
+                audio.Close();
             }
         }
 

@@ -201,7 +201,8 @@ namespace DazzleUI2.Demo.pages
 
             // The whole pipeline runs on a thread-pool thread via the delegate's BeginInvoke.
             // Every UI change inside it must therefore go through the Dispatcher, as ChangeUI and
-            // the final re-enable block do.
+            // the final re-enable block do. If it throws, the completion callback does the same
+            // and shows the error.
             Action callBack = () =>
             {
                 _status = S2TStatus.LoadingFile;
@@ -227,7 +228,21 @@ namespace DazzleUI2.Demo.pages
                        this.translateBtn.IsEnabled = true;
                    }), null);
             };
-            callBack.BeginInvoke(null, null);
+            callBack.BeginInvoke(ar => this.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                try
+                {
+                    callBack.EndInvoke(ar);
+                }
+                catch (Exception ex)
+                {
+                    dispatcherTimer?.Stop();
+                    dispatcherTimer = null;
+                    this.chooseFileBtn.IsEnabled = true;
+                    this.translateBtn.IsEnabled = true;
+                    MessageBox.Show("转写失败：" + ex.Message);
+                }
+            })), null);
         }
 
         private void GetResult()
@@ -363,9 +378,9 @@ namespace DazzleUI2.Demo.pages
         private void DoTransferFormat(VoiceFileInfo vfi)
         {
             // The converted copy goes to a relative "temp" folder named after the file without its
-            // extension. For example "a.wmv" becomes "temp\\atemp.mp3". Two inputs with the same
-            // base name in different folders overwrite each other.
-            vfi.tempPath = string.Format("temp\\{0}temp.mp3", vfi.Name.Substring(0, vfi.Name.LastIndexOf('.')));
+            // extension and its place in the list. For example "a.wmv" first in the list becomes
+            // "temp\\atemp0.mp3", so inputs with the same base name do not overwrite each other.
+            vfi.tempPath = string.Format("temp\\{0}temp{1}.mp3", System.IO.Path.GetFileNameWithoutExtension(vfi.Name), this._li.IndexOf(vfi));
 
             FFmpegUtil.Convert(vfi.Path, vfi.tempPath, 16000, 16, 1, false);
         }
@@ -374,9 +389,8 @@ namespace DazzleUI2.Demo.pages
         {
             string tmp = vfi.Path.ToLower();
             // Only these extensions are sent as-is. Everything else is re-encoded by FFmpeg to 16
-            // kHz, 16-bit mono MP3. The mp3 test has no dot, so any name ending in "mp3" counts as
-            // supported.
-            if (tmp.EndsWith(".wav") || tmp.EndsWith(".flac") || tmp.EndsWith("mp3") || tmp.EndsWith(".opus") || tmp.EndsWith(".m4a"))
+            // kHz, 16-bit mono MP3.
+            if (tmp.EndsWith(".wav") || tmp.EndsWith(".flac") || tmp.EndsWith(".mp3") || tmp.EndsWith(".opus") || tmp.EndsWith(".m4a"))
             {
                 return false;
             }
@@ -403,9 +417,9 @@ namespace DazzleUI2.Demo.pages
         private void ShowProgress(object sender, EventArgs e)
         {
             this.times++;
-            // The timer fires every 100 ms, so one second is added to the elapsed time every 9
-            // ticks. That is roughly every 0.9 s, which runs slightly ahead of wall-clock time.
-            if (times >= 9)
+            // The timer fires every 100 ms, so one second is added to the elapsed time every 10
+            // ticks.
+            if (times >= 10)
             {
                 times = 0;
                 this._PassedTS = this._PassedTS.Add(TimeSpan.FromSeconds(1));
@@ -489,7 +503,7 @@ namespace DazzleUI2.Demo.pages
                     this.progressTb.Text = string.Format("转写完成  实际转写时间：{0}", this._PassedTS.ToString("c"));
                     break;
             }
-            // The bar slides right by 3 px per tick, from 24 to 48 px, giving a moving effect
+            // The bar slides right by 3 px per tick, from 24 to 51 px, giving a moving effect
             // within each elapsed-second cycle.
             this.progressImg.Margin = new Thickness(24 + times * 3, 0, 0, 0);
         }

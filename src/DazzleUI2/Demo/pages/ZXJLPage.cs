@@ -31,15 +31,14 @@ namespace DazzleUI2.Demo.pages
             if (File.Exists("logs//history.log"))
             {
                 _li.Clear();
-                StreamReader sr = new StreamReader("logs//history.log", Encoding.UTF8);
-                String line;
                 TimeSpan timeSpan = TimeSpan.Zero;
                 TimeSpan h5TimeSpan = TimeSpan.Zero;
-                while ((line = sr.ReadLine()) != null)
+                // The whole log is read and closed first, so a bad line leaves no file open.
+                foreach (string line in File.ReadAllLines("logs//history.log", Encoding.UTF8))
                 {
                     // StringSplitOptions.None keeps empty fields, so field positions stay fixed.
                     string[] vals = line.Split(new string[] { "@#&" }, StringSplitOptions.None);
-                    if (vals.Length > 1)
+                    if (vals.Length > 2)
                     {
                         VoiceFileInfo vfi = new VoiceFileInfo();
                         vfi.Taskid = vals[0];
@@ -84,7 +83,6 @@ namespace DazzleUI2.Demo.pages
                         _li.Add(vfi);
                     }
                 }
-                sr.Close();
                 // The buttons are shown once any row exists. Nothing here hides them again.
                 if (_li.Count > 0)
                 {
@@ -280,6 +278,11 @@ namespace DazzleUI2.Demo.pages
             try
             {
                 VoiceFileInfo vfi2 = dataGrid.SelectedItem as VoiceFileInfo;
+                if (vfi2 == null)
+                {
+                    MessageBox.Show("请先选中一行");
+                    return;
+                }
                 // Rows are matched by raw log line. Only the first identical line is removed.
                 foreach (VoiceFileInfo vfi in _li)
                 {
@@ -291,8 +294,8 @@ namespace DazzleUI2.Demo.pages
                 }
 
                 // The log is rewritten from the remaining rows' raw lines, then re-read so the
-                // totals are recomputed. FileMode.Truncate needs an existing file, and any
-                // exception skips the rewrite silently.
+                // totals are recomputed. FileMode.Truncate needs an existing file; any exception
+                // is shown.
                 FileStream fs = new FileStream("logs//history.log", FileMode.Truncate);
                 StreamWriter sw = new StreamWriter(fs);
                 foreach (VoiceFileInfo vfi in _li)
@@ -304,8 +307,9 @@ namespace DazzleUI2.Demo.pages
                 fs.Close();
                 readLog();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show("删除失败：" + ex.Message);
             }
         }
     }

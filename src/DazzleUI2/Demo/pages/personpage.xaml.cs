@@ -122,8 +122,8 @@ namespace DazzleUI2.Demo.pages
                 MessageBox.Show("请选择需要转写的文件");return;
             }
             // Reading the balance again here fetches a fresh value for the message. A failed
-            // request ends with getTime returning null, so this line throws.
-            TimeSpan needdTs = TimeSpan.FromSeconds((double)getTime().artificialSeconds);
+            // request ends with getTime returning null, shown as no time left.
+            TimeSpan needdTs = TimeSpan.FromSeconds((double)(getTime()?.artificialSeconds ?? 0));
             string str = "总时长：" + _needTS.ToString(@"hh\:mm\:ss") + "\r\n" + "剩余时长：" + needdTs.ToString(@"hh\:mm\:ss");
             // This check compares the reduced _needTS, not the full length checked when the files
             // were picked.
@@ -139,7 +139,7 @@ namespace DazzleUI2.Demo.pages
 
             dispatcherTimer = new DispatcherTimer(DispatcherPriority.Render);//System.Windows.Threading
             dispatcherTimer.Tick += new EventHandler(ShowProgress);
-            // The timer ticks every 100 ms. ShowProgress turns every ninth tick into one displayed
+            // The timer ticks every 100 ms. ShowProgress turns every tenth tick into one displayed
             // second.
             dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 100);
             dispatcherTimer.IsEnabled = true;
@@ -178,8 +178,9 @@ namespace DazzleUI2.Demo.pages
             string result = ApiUtil.post(subUrl, parmMap);
             TtsOrder ttsOrder = JsonConvert.DeserializeObject<TtsOrder>(result);
             // The remaining steps run on a thread-pool thread so the UI stays responsive. UI
-            // updates go back through the Dispatcher.
-            new Action(() =>
+            // updates go back through the Dispatcher. If they throw, the completion callback
+            // re-enables the buttons, stops the timer and shows the error.
+            Action work = () =>
             {
                 _status = S2TStatus.LoadingFile;
                 // Conversion must finish first, because SendS2t uploads tempPath, which
@@ -205,7 +206,22 @@ namespace DazzleUI2.Demo.pages
                     chooseFileBtn.IsEnabled = true;
                     translateBtn.IsEnabled = true;
                 }), System.Windows.Threading.DispatcherPriority.SystemIdle, null);
-            }).BeginInvoke(null, null);
+            };
+            work.BeginInvoke(ar => this.Dispatcher.BeginInvoke((Action)(() =>
+            {
+                try
+                {
+                    work.EndInvoke(ar);
+                }
+                catch (Exception ex)
+                {
+                    dispatcherTimer?.Stop();
+                    dispatcherTimer = null;
+                    chooseFileBtn.IsEnabled = true;
+                    translateBtn.IsEnabled = true;
+                    MessageBox.Show("转写失败：" + ex.Message);
+                }
+            })), null);
         }
         private void doPay(TtsOrder ttsOrder)
         {
@@ -277,12 +293,12 @@ namespace DazzleUI2.Demo.pages
         }
 
         /// <summary>
-        /// times counts from 0 to 8. Each time it wraps, one second is added to _PassedTS.
+        /// times counts from 0 to 9. Each time it wraps, one second is added to _PassedTS.
         /// </summary>
         private void ShowProgress(object sender, EventArgs e)
         {
             times++;
-            if (times >= 9)
+            if (times >= 10)
             {
                 times = 0;
                 _PassedTS = _PassedTS.Add(TimeSpan.FromSeconds(1));
@@ -331,12 +347,12 @@ namespace DazzleUI2.Demo.pages
         }
 
         /// <summary>
-        /// Writes the converted file to "temp\&lt;name without extension&gt;temp.mp3" relative to
-        /// the working directory. Two files with the same base name map to the same path.
+        /// Writes the converted file to "temp\&lt;name without extension&gt;temp&lt;place in the
+        /// list&gt;.mp3" relative to the working directory, so files with the same base name differ.
         /// </summary>
         private void DoTransferFormat(VoiceFileInfo vfi)
         {
-            vfi.tempPath = String.Format("temp\\{0}temp.mp3", vfi.Name.Substring(0, vfi.Name.LastIndexOf('.')));
+            vfi.tempPath = String.Format("temp\\{0}temp{1}.mp3", System.IO.Path.GetFileNameWithoutExtension(vfi.Name), _li.IndexOf(vfi));
             FFmpegUtil.Convert(vfi.Path, vfi.tempPath, 16000, 16, 1);
         }
 
@@ -347,9 +363,7 @@ namespace DazzleUI2.Demo.pages
         private bool notSupported(VoiceFileInfo vfi)
         {
             string path = vfi.Path.ToLower();
-            // "mp3" is matched without a dot, so any path ending in those letters counts as
-            // supported.
-            if (path.EndsWith(".wav") || path.EndsWith(".flac") || path.EndsWith("mp3") || path.EndsWith(".opus") || path.EndsWith(".m4a"))
+            if (path.EndsWith(".wav") || path.EndsWith(".flac") || path.EndsWith(".mp3") || path.EndsWith(".opus") || path.EndsWith(".m4a"))
             {
                 return false;
             }
@@ -619,7 +633,7 @@ namespace DazzleUI2.Demo.pages
                     msgTb.Text = String.Format("转写完成  实际转写时间：{0}", _PassedTS.ToString("c"));
                     break;
             }
-            // The filled bar moves 3 pixels per tick, from 24 to 48, and jumps back each second.
+            // The filled bar moves 3 pixels per tick, from 24 to 51, and jumps back each second.
             progressImg.Margin = new Thickness(24 + times * 3, 0, 0, 0);
         }
 

@@ -16,12 +16,14 @@ namespace DazzleUI2.Demo.ifly.util
         {
             // Returns the Base64 of the HMAC-SHA1 of the UTF-8 text, keyed with the UTF-8 bytes of
             // the key.
-            HMACSHA1 myHMACSHA1 = new HMACSHA1();
-            myHMACSHA1.Key = Encoding.UTF8.GetBytes(encryptKey);
+            using (HMACSHA1 myHMACSHA1 = new HMACSHA1())
+            {
+                myHMACSHA1.Key = Encoding.UTF8.GetBytes(encryptKey);
 
-            byte[] byteText = Encoding.UTF8.GetBytes(encryptText);
+                byte[] byteText = Encoding.UTF8.GetBytes(encryptText);
 
-            return Convert.ToBase64String(myHMACSHA1.ComputeHash(byteText));
+                return Convert.ToBase64String(myHMACSHA1.ComputeHash(byteText));
+            }
         }
 
         /// <summary>
@@ -31,9 +33,11 @@ namespace DazzleUI2.Demo.ifly.util
         /// <returns>MD5值</returns>
         public static string MD5(string pstr)
         {
-            MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
-            // Lowercase hex, 32 characters for the 16-byte digest.
-            return byteArrayToHexString(md5.ComputeHash(Encoding.UTF8.GetBytes(pstr)));
+            using (MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider())
+            {
+                // Lowercase hex, 32 characters for the 16-byte digest.
+                return byteArrayToHexString(md5.ComputeHash(Encoding.UTF8.GetBytes(pstr)));
+            }
         }
         static string[] HexCode = { "0", "1", "2", "3", "4", "5", "6", "7",
             "8", "9", "a", "b", "c", "d", "e", "f" };

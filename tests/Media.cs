@@ -1,4 +1,5 @@
 using NAudio.Wave;
+using NPOI.OpenXml4Net.OPC;
 using NPOI.XWPF.UserModel;
 using System;
 using System.IO;
@@ -30,13 +31,19 @@ namespace DazzleUI2.Demo.Tests
         }
 
         /// <summary>
-        /// The text of a Word document, a paragraph a line.
+        /// The text of a Word document, a paragraph a line, read through the zip's central directory
+        /// as word processors read it.
         /// </summary>
         public static string DocText(string path)
         {
-            using (var stream = File.OpenRead(path))
+            OPCPackage package = OPCPackage.Open(path, PackageAccess.READ);
+            try
             {
-                return string.Join("\n", new XWPFDocument(stream).Paragraphs.Select(p => p.Text));
+                return string.Join("\n", new XWPFDocument(package).Paragraphs.Select(p => p.Text));
+            }
+            finally
+            {
+                package.Revert();
             }
         }
     }

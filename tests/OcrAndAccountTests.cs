@@ -1,11 +1,8 @@
 using DazzleUI2.Demo.ifly.ocr;
 using DazzleUI2.Demo.ifly.ocr.model;
 using ICSharpCode.SharpZipLib.Zip;
-using NPOI.OpenXml4Net.OPC;
-using NPOI.XWPF.UserModel;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using UIShell.WpfShellPlugin;
 using Util;
 using Xunit;
@@ -68,10 +65,7 @@ namespace DazzleUI2.Demo.Tests
 
             OperateSaveFile.append2File(image, "第二段");
 
-            // read through the central directory, as word processors read it
-            OPCPackage package = OPCPackage.Open(doc, PackageAccess.READ);
-            string text = string.Join("\n", new XWPFDocument(package).Paragraphs.Select(p => p.Text));
-            package.Revert();
+            string text = Media.DocText(doc);
             Assert.Contains("第一段", text);
             Assert.Contains("第二段", text);
         }

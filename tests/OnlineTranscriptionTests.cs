@@ -71,7 +71,7 @@ namespace DazzleUI2.Demo.Tests
             string doc = Media.DocText(vfi.Path + "-文稿-转写结果.doc");
             string srt = File.ReadAllText(vfi.Path + "-字幕.srt");
             long size = new FileInfo(vfi.Path).Length;
-            int slices = (int)((size + 31999) / 32000);
+            int slices = (int)((size + LfasrSDKUtil.SLICE_SICE - 1) / LfasrSDKUtil.SLICE_SICE);
             Assert.Contains("第" + slices + "段", doc);
             Assert.Contains("第" + slices + "段", srt);
             Assert.StartsWith("1\r\n00:00:00,000 --> 00:00:01,000\r\n", srt);

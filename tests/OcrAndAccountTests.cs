@@ -30,8 +30,8 @@ namespace DazzleUI2.Demo.Tests
             File.WriteAllBytes(first, new byte[123]);
             File.WriteAllBytes(second, new byte[45]);
 
-            Data one = IFlyOcrUtil.parse(OcrGeneralRequest.Headers(first));
-            Data two = IFlyOcrUtil.parse(OcrGeneralRequest.Headers(second));
+            Data one = IFlyOcrUtil.parse(OcrGeneralRequest.Request(first));
+            Data two = IFlyOcrUtil.parse(OcrGeneralRequest.Request(second));
             OperateSaveFile.save2File(first, one.dataStr);
             OperateSaveFile.append2File(first, two.dataStr);
 
@@ -41,7 +41,7 @@ namespace DazzleUI2.Demo.Tests
 
             string third = Path.Combine(dir, "c.png");
             File.WriteAllBytes(third, new byte[] { 0xFB, 0xFF, 0xBF, 0xF8 }); // Base64 "+/+/+A=="
-            Assert.Contains("图像 4 字节", IFlyOcrUtil.parse(OcrGeneralRequest.Headers(third)).dataStr);
+            Assert.Contains("图像 4 字节", IFlyOcrUtil.parse(OcrGeneralRequest.Request(third)).dataStr);
             Assert.Contains("图像 4 字节", IFlyOcrUtil.parse(OcrHandwritingRequest.Request(third)).dataStr);
         }
 

@@ -291,7 +291,7 @@ namespace DazzleUI2.Demo.pages
             string result = string.Empty;
             if ("Printedtext".Equals(ocrType))
             {
-                result = OcrGeneralRequest.Headers(vfi.Path);
+                result = OcrGeneralRequest.Request(vfi.Path);
             }
             else if ("Handwriting".Equals(ocrType))
             {

@@ -34,7 +34,7 @@ namespace DazzleUI2.Demo.ifly.ocr
         /// It uses licensing-server credentials, decrypted with AESUtil, when they are obtained,
         /// and the ConfigMy values otherwise.
         /// </summary>
-        public static string Headers(string path)
+        public static string Request(string path)
         {
             string x_appid = ConfigMy.ocr_x_appid;
             string api_key = ConfigMy.ocr_api_key;

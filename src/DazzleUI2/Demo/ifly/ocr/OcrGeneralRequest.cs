@@ -50,7 +50,6 @@ namespace DazzleUI2.Demo.ifly.ocr
             // curTime is whole seconds since the Unix epoch, in UTC.
             TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
             string curTime = Convert.ToInt64(ts.TotalSeconds).ToString();
-            MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             // The checksum is the MD5 of api_key, curTime and the Base64 X-Param joined in that
             // order. The same curTime and X-Param values must go into the headers below.
             string checkSum = Md5(string.Format("{0}{1}{2}", api_key, curTime, xParam));

@@ -48,7 +48,6 @@ namespace DazzleUI2.Demo.ifly.ocr
             // Seconds since the Unix epoch in UTC, as a whole number.
             TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
             string curTime = Convert.ToInt64(ts.TotalSeconds).ToString();
-            MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             // MD5 over api_key + curTime + xParam, in that order. The headers must carry the same
             // curTime and xParam.
             string checkSum = Md5(string.Format("{0}{1}{2}", api_key, curTime, xParam));

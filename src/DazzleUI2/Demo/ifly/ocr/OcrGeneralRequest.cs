@@ -55,8 +55,8 @@ namespace DazzleUI2.Demo.ifly.ocr
             string checkSum = Md5(string.Format("{0}{1}{2}", api_key, curTime, xParam));
 
             // The whole image is read into memory, Base64-encoded and URL-encoded for the form.
-            string abc = Convert.ToBase64String(File.ReadAllBytes(path));
-            string image = "image=" + System.Web.HttpUtility.UrlEncode(abc);
+            string base64Image = Convert.ToBase64String(File.ReadAllBytes(path));
+            string image = "image=" + System.Web.HttpUtility.UrlEncode(base64Image);
 
             HttpWebRequest httpRequest = (HttpWebRequest)HttpWebRequest.Create("http://webapi.xfyun.cn/v1/service/v1/ocr/general");
             httpRequest.Method = "POST";

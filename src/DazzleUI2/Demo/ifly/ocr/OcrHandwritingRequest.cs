@@ -52,8 +52,8 @@ namespace DazzleUI2.Demo.ifly.ocr
             // curTime and xParam.
             string checkSum = Md5(string.Format("{0}{1}{2}", api_key, curTime, xParam));
 
-            string abc = Convert.ToBase64String(File.ReadAllBytes(path));
-            string image = "image=" + System.Web.HttpUtility.UrlEncode(abc);
+            string base64Image = Convert.ToBase64String(File.ReadAllBytes(path));
+            string image = "image=" + System.Web.HttpUtility.UrlEncode(base64Image);
 
             HttpWebRequest httpRequest = (HttpWebRequest)HttpWebRequest.Create("http://webapi.xfyun.cn/v1/service/v1/ocr/handwriting");
             httpRequest.Method = "POST";

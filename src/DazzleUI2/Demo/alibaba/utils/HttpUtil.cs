@@ -95,12 +95,12 @@ namespace DazzleUI2.Demo.alibaba.utils
 
         private static string HMACSha1(string data, string key)
         {
-            System.Security.Cryptography.HMACSHA1 md5 = new System.Security.Cryptography.HMACSHA1();
-            md5.Key = System.Text.Encoding.UTF8.GetBytes(key);
+            System.Security.Cryptography.HMACSHA1 hmac = new System.Security.Cryptography.HMACSHA1();
+            hmac.Key = System.Text.Encoding.UTF8.GetBytes(key);
 
             byte[] body = System.Text.Encoding.UTF8.GetBytes(data);
 
-            return Convert.ToBase64String(md5.ComputeHash(body));
+            return Convert.ToBase64String(hmac.ComputeHash(body));
         }
 
         private static String MD5Base64(String body)

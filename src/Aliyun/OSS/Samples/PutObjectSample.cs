@@ -61,7 +61,7 @@ namespace Aliyun.OSS.Samples
                 AESUtil.AesDecrypt(card.appId, AESUtil.AESPW), AESUtil.AesDecrypt(card.secretKey, AESUtil.AESPW));
             if (response.result == null)
             {
-                throw new Exception("提交转写任务失败：" + response.massage);
+                throw new Exception("提交转写任务失败：" + response.message);
             }
             return JsonConvert.DeserializeObject<ResponseBody>(response.result).id;
         }

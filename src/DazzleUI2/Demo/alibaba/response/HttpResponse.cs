@@ -9,6 +9,6 @@ namespace DazzleUI2.Demo.alibaba.response
         /// <summary>
         /// Holds "OK" on status 200, or otherwise the raw response body.
         /// </summary>
-        public string massage { get; set; }
+        public string message { get; set; }
     }
 }

@@ -83,11 +83,11 @@ namespace DazzleUI2.Demo.alibaba.utils
             if (response.StatusCode == HttpStatusCode.OK)
             {
                 result.result = responseMessage;
-                result.massage = "OK";
+                result.message = "OK";
             }
             else
             {
-                result.massage = responseMessage;
+                result.message = responseMessage;
             }
             return result;
         }
@@ -186,11 +186,11 @@ namespace DazzleUI2.Demo.alibaba.utils
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
                     result.result = responseMessage;
-                    result.massage = "OK";
+                    result.message = "OK";
                 }
                 else
                 {
-                    result.massage = responseMessage;
+                    result.message = responseMessage;
                 }
                 return result;
 
@@ -198,7 +198,7 @@ namespace DazzleUI2.Demo.alibaba.utils
             catch (Exception e)
             {
                 // On failure the caller receives a result with status 0 and null result and
-                // massage.
+                // message.
                 Console.WriteLine("发送GET请求出现异常！" + e);
             }
             return result;

@@ -127,14 +127,10 @@ namespace DazzleUI2.Demo.tencent
         {
             try
             {
-                var POST = "POST";
-                var application_json = "application/json";
-                var application_octetStream = "application/octet-stream";
-
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-                request.Method = POST;
-                request.Accept = application_json;
-                request.ContentType = application_octetStream;
+                request.Method = "POST";
+                request.Accept = "application/json";
+                request.ContentType = "application/octet-stream";
                 // ContentLength must equal the number of bytes written, or the request fails.
                 request.ContentLength = bytes.Length;
                 request.Headers.Add("Authorization", sign);

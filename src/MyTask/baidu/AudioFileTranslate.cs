@@ -113,9 +113,9 @@ namespace MyTask.baidu
 
                             string onebest = string.Empty;
                             // The text pieces of a segment are joined with no separator.
-                            foreach (var ony in detResult.res)
+                            foreach (var piece in detResult.res)
                             {
-                                onebest += ony;
+                                onebest += piece;
                             }
 
                             dataresult.Onebest = onebest;

@@ -51,20 +51,20 @@ namespace DazzleUI2.Demo.ifly.ocr
                 // data is parsed again from its string form.
                 JObject jsonObj = JObject.Parse(JObject.Parse(ocrStr).GetValue("data").ToString());
                 JArray blocks = (JArray)jsonObj.GetValue("block");
-                for (int i = 0; i < Enumerable.Count(blocks); i++)
+                for (int i = 0; i < blocks.Count(); i++)
                 {
-                    JObject block = (JObject)Enumerable.ElementAt(blocks, i);
+                    JObject block = (JObject)blocks.ElementAt(i);
                     string type = block.GetValue("type").ToString();
                     if ("text".Equals(type))
                     {  // 只处理文字的数据,不包括表格
                         JArray lines = (JArray)block.GetValue("line");
-                        for (int j = 0; j < Enumerable.Count(lines); j++)
+                        for (int j = 0; j < lines.Count(); j++)
                         {
-                            JObject line = (JObject)Enumerable.ElementAt(lines, j);
+                            JObject line = (JObject)lines.ElementAt(j);
                             JArray words = (JArray)line.GetValue("word");
-                            for (int k = 0; k < Enumerable.Count(words); k++)
+                            for (int k = 0; k < words.Count(); k++)
                             {
-                                JObject word = (JObject)Enumerable.ElementAt(words, k);
+                                JObject word = (JObject)words.ElementAt(k);
                                 string content = word.GetValue("content").ToString();
                                 str += content;
                             }

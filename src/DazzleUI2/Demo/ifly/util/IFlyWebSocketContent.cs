@@ -30,17 +30,17 @@ namespace DazzleUI2.Demo.ifly.util
                 st.type = jsonObj.GetValue("type").ToString();
                 cn.st = st;
                 JArray rts = (JArray)jsonObj.GetValue("rt");
-                for (int i = 0; i < Enumerable.Count(rts); i++)
+                for (int i = 0; i < rts.Count(); i++)
                 {
-                    JObject rt = (JObject)Enumerable.ElementAt(rts, i);
+                    JObject rt = (JObject)rts.ElementAt(i);
                     JArray wss = (JArray)rt.GetValue("ws");
-                    for (int j = 0; j < Enumerable.Count(wss); j++)
+                    for (int j = 0; j < wss.Count(); j++)
                     {
-                        JObject ws = (JObject)Enumerable.ElementAt(wss, j);
+                        JObject ws = (JObject)wss.ElementAt(j);
                         JArray cws = (JArray)ws.GetValue("cw");
-                        for (int k = 0; k < Enumerable.Count(cws); k++)
+                        for (int k = 0; k < cws.Count(); k++)
                         {
-                            JObject cw = (JObject)Enumerable.ElementAt(cws, k);
+                            JObject cw = (JObject)cws.ElementAt(k);
                             string w = cw.GetValue("w").ToString();
                             res.append(w);
                         }

@@ -83,11 +83,11 @@ namespace DazzleUI2.Demo.alibaba.utils
             if (response.StatusCode == HttpStatusCode.OK)
             {
                 result.result = responseMessage;
-                result.massage = "OK";
+                result.message = "OK";
             }
             else
             {
-                result.massage = responseMessage;
+                result.message = responseMessage;
             }
             return result;
         }
@@ -95,12 +95,12 @@ namespace DazzleUI2.Demo.alibaba.utils
 
         private static string HMACSha1(string data, string key)
         {
-            System.Security.Cryptography.HMACSHA1 md5 = new System.Security.Cryptography.HMACSHA1();
-            md5.Key = System.Text.Encoding.UTF8.GetBytes(key);
+            System.Security.Cryptography.HMACSHA1 hmac = new System.Security.Cryptography.HMACSHA1();
+            hmac.Key = System.Text.Encoding.UTF8.GetBytes(key);
 
             byte[] body = System.Text.Encoding.UTF8.GetBytes(data);
 
-            return Convert.ToBase64String(md5.ComputeHash(body));
+            return Convert.ToBase64String(hmac.ComputeHash(body));
         }
 
         private static String MD5Base64(String body)
@@ -186,11 +186,11 @@ namespace DazzleUI2.Demo.alibaba.utils
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
                     result.result = responseMessage;
-                    result.massage = "OK";
+                    result.message = "OK";
                 }
                 else
                 {
-                    result.massage = responseMessage;
+                    result.message = responseMessage;
                 }
                 return result;
 
@@ -198,7 +198,7 @@ namespace DazzleUI2.Demo.alibaba.utils
             catch (Exception e)
             {
                 // On failure the caller receives a result with status 0 and null result and
-                // massage.
+                // message.
                 Console.WriteLine("发送GET请求出现异常！" + e);
             }
             return result;

@@ -34,7 +34,7 @@ namespace DazzleUI2.Demo.ifly.ocr
         /// It uses licensing-server credentials, decrypted with AESUtil, when they are obtained,
         /// and the ConfigMy values otherwise.
         /// </summary>
-        public static string Headers(string path)
+        public static string Request(string path)
         {
             string x_appid = ConfigMy.ocr_x_appid;
             string api_key = ConfigMy.ocr_api_key;
@@ -50,14 +50,13 @@ namespace DazzleUI2.Demo.ifly.ocr
             // curTime is whole seconds since the Unix epoch, in UTC.
             TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
             string curTime = Convert.ToInt64(ts.TotalSeconds).ToString();
-            MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             // The checksum is the MD5 of api_key, curTime and the Base64 X-Param joined in that
             // order. The same curTime and X-Param values must go into the headers below.
             string checkSum = Md5(string.Format("{0}{1}{2}", api_key, curTime, xParam));
 
             // The whole image is read into memory, Base64-encoded and URL-encoded for the form.
-            string abc = Convert.ToBase64String(File.ReadAllBytes(path));
-            string image = "image=" + System.Web.HttpUtility.UrlEncode(abc);
+            string base64Image = Convert.ToBase64String(File.ReadAllBytes(path));
+            string image = "image=" + System.Web.HttpUtility.UrlEncode(base64Image);
 
             HttpWebRequest httpRequest = (HttpWebRequest)HttpWebRequest.Create("http://webapi.xfyun.cn/v1/service/v1/ocr/general");
             httpRequest.Method = "POST";

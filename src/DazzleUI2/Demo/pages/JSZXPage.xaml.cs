@@ -444,14 +444,10 @@ namespace DazzleUI2.Demo.pages
                     this.progressBgImg.Margin = new Thickness(24, 0, 0, 0);
                     this.progressBgImg.Width = maxWidth - 48;
                     this.progressImg.Width = 0;
-                    var grayMB11 = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
-                    this.num1Img.Source = grayMB11;
-                    var grayMB12 = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
-                    this.num2Img.Source = grayMB12;
-                    var grayMB13 = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
-                    this.num3Img.Source = grayMB13;
-                    var grayMB14 = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
-                    this.num4Img.Source = grayMB14;
+                    this.num1Img.Source = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
+                    this.num2Img.Source = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
+                    this.num3Img.Source = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
+                    this.num4Img.Source = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.LoadingFile:
                     // The layout here is 600 px split into thirds, with 48 px reserved for the 24
@@ -459,40 +455,30 @@ namespace DazzleUI2.Demo.pages
                     this.progressBgImg.Margin = new Thickness(600.0 / 3, 0, 0, 0);
                     this.progressBgImg.Width = 600.0 / 3 * 2 - 48;
                     this.progressImg.Width = 600.0 / 3 - 48;
-                    var bum1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    this.num1Img.Source = bum1;
+                    this.num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.Loaded:
                     this.progressBgImg.Margin = new Thickness(600.0 / 3, 0, 0, 0);
                     this.progressBgImg.Width = 600.0 / 3 * 2 - 48;
                     this.progressImg.Width = 600.0 / 3 - 48;
-                    var bmb11 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    this.num1Img.Source = bmb11;
-                    var bmb12 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    this.num2Img.Source = bmb12;
+                    this.num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    this.num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ting:
                     this.progressBgImg.Width = 0;
                     this.progressImg.Width = 600 - 48;
-                    var ing1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    this.num1Img.Source = ing1;
-                    var ing2 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    this.num2Img.Source = ing2;
-                    var ing3 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    this.num3Img.Source = ing3;
+                    this.num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    this.num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                    this.num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
                     break;
 
                 case S2TStatus.S2Ted:
                     this.progressBgImg.Width = 0;
                     this.progressImg.Width = 600 - 48;
-                    var edm1 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    this.num1Img.Source = edm1;
-                    var edm2 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    this.num2Img.Source = edm2;
-                    var edm3 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    this.num3Img.Source = edm3;
-                    var edm4 = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
-                    this.num4Img.Source = edm4;
+                    this.num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    this.num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                    this.num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
+                    this.num4Img.Source = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
                     // On completion the timer stops itself, and the completion text replaces the
                     // estimate line.
                     if (dispatcherTimer != null)

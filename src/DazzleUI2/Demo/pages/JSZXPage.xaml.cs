@@ -452,21 +452,21 @@ namespace DazzleUI2.Demo.pages
                 case S2TStatus.LoadingFile:
                     // The layout here is 600 px split into thirds, with 48 px reserved for the 24
                     // px step icons at each end.
-                    this.progressBgImg.Margin = new Thickness(600.0 / 3, 0, 0, 0);
-                    this.progressBgImg.Width = 600.0 / 3 * 2 - 48;
-                    this.progressImg.Width = 600.0 / 3 - 48;
+                    this.progressBgImg.Margin = new Thickness(maxWidth / 3, 0, 0, 0);
+                    this.progressBgImg.Width = maxWidth / 3 * 2 - 48;
+                    this.progressImg.Width = maxWidth / 3 - 48;
                     this.num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.Loaded:
-                    this.progressBgImg.Margin = new Thickness(600.0 / 3, 0, 0, 0);
-                    this.progressBgImg.Width = 600.0 / 3 * 2 - 48;
-                    this.progressImg.Width = 600.0 / 3 - 48;
+                    this.progressBgImg.Margin = new Thickness(maxWidth / 3, 0, 0, 0);
+                    this.progressBgImg.Width = maxWidth / 3 * 2 - 48;
+                    this.progressImg.Width = maxWidth / 3 - 48;
                     this.num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     this.num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ting:
                     this.progressBgImg.Width = 0;
-                    this.progressImg.Width = 600 - 48;
+                    this.progressImg.Width = maxWidth - 48;
                     this.num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     this.num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
                     this.num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
@@ -474,7 +474,7 @@ namespace DazzleUI2.Demo.pages
 
                 case S2TStatus.S2Ted:
                     this.progressBgImg.Width = 0;
-                    this.progressImg.Width = 600 - 48;
+                    this.progressImg.Width = maxWidth - 48;
                     this.num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     this.num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
                     this.num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));

@@ -203,7 +203,7 @@ namespace DazzleUI2.Demo.pages
             // Every UI change inside it must therefore go through the Dispatcher, as ChangeUI and
             // the final re-enable block do. If it throws, the completion callback does the same
             // and shows the error.
-            Action callBack = () =>
+            Action work = () =>
             {
                 _status = S2TStatus.LoadingFile;
                 this.TransferFormat();
@@ -228,11 +228,11 @@ namespace DazzleUI2.Demo.pages
                        this.translateBtn.IsEnabled = true;
                    }), null);
             };
-            callBack.BeginInvoke(ar => this.Dispatcher.BeginInvoke(new Action(() =>
+            work.BeginInvoke(ar => this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 try
                 {
-                    callBack.EndInvoke(ar);
+                    work.EndInvoke(ar);
                 }
                 catch (Exception ex)
                 {

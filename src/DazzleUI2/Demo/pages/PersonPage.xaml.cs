@@ -270,7 +270,6 @@ namespace DazzleUI2.Demo.pages
         {
             var subUrl = "/taskTransferController/selectByObectKey1";
             Dictionary<string, string> parmMap = new Dictionary<string, string>();
-            string registerCode = DazzleUI2.Demo.Properties.Settings.Default.RegisterCode;
             parmMap.Add("id", vfi.ossid);
             TaskTransfer result = JsonConvert.DeserializeObject<TaskTransfer>(ApiUtil.post(subUrl, parmMap));
             if ("完成".Equals(result.status))

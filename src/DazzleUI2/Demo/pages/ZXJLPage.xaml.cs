@@ -31,8 +31,8 @@ namespace DazzleUI2.Demo.pages
             if (File.Exists("logs//history.log"))
             {
                 _li.Clear();
-                TimeSpan timeSpan = TimeSpan.Zero;
-                TimeSpan h5TimeSpan = TimeSpan.Zero;
+                TimeSpan onlineTimeSpan = TimeSpan.Zero;
+                TimeSpan otherTimeSpan = TimeSpan.Zero;
                 // The whole log is read and closed first, so a bad line leaves no file open.
                 foreach (string line in File.ReadAllLines("logs//history.log", Encoding.UTF8))
                 {
@@ -55,11 +55,11 @@ namespace DazzleUI2.Demo.pages
                             // an empty one, counts toward the other total.
                             if ("在线转写".Equals(vals[3]))
                             {
-                                timeSpan = timeSpan.Add(TimeSpan.Parse(vals[2]));
+                                onlineTimeSpan = onlineTimeSpan.Add(TimeSpan.Parse(vals[2]));
                             }
                             else
                             {
-                                h5TimeSpan = h5TimeSpan.Add(TimeSpan.Parse(vals[2]));
+                                otherTimeSpan = otherTimeSpan.Add(TimeSpan.Parse(vals[2]));
                             }
 
                             vfi.operateTime = vals[4];
@@ -90,7 +90,7 @@ namespace DazzleUI2.Demo.pages
                     openBtn.Visibility = Visibility.Visible;
                 }
                 // Lines without a type field appear in the grid but add nothing to the totals.
-                msgTB.Text = "总计转写时长：" + timeSpan.Add(h5TimeSpan).ToString() + "\r\n在线转写时长：" + timeSpan.ToString() + "\r\n其他转写时长：" + h5TimeSpan.ToString();
+                msgTB.Text = "总计转写时长：" + onlineTimeSpan.Add(otherTimeSpan).ToString() + "\r\n在线转写时长：" + onlineTimeSpan.ToString() + "\r\n其他转写时长：" + otherTimeSpan.ToString();
                 dataGrid.ItemsSource = _li;
             }
 

@@ -269,16 +269,16 @@ namespace DazzleUI2.Demo.pages
                 MessageBox.Show("请先选择编辑的语音文件");
                 return;
             }
-            EditWindow editWorldWindow = new EditWindow(vfi);
-            editWorldWindow.ShowDialog();
+            EditWindow editWindow = new EditWindow(vfi);
+            editWindow.ShowDialog();
         }
 
         private void delBtn_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                VoiceFileInfo vfi2 = dataGrid.SelectedItem as VoiceFileInfo;
-                if (vfi2 == null)
+                VoiceFileInfo selected = dataGrid.SelectedItem as VoiceFileInfo;
+                if (selected == null)
                 {
                     MessageBox.Show("请先选中一行");
                     return;
@@ -286,7 +286,7 @@ namespace DazzleUI2.Demo.pages
                 // Rows are matched by raw log line. Only the first identical line is removed.
                 foreach (VoiceFileInfo vfi in _li)
                 {
-                    if (vfi.lineData.Equals(vfi2.lineData))
+                    if (vfi.lineData.Equals(selected.lineData))
                     {
                         _li.Remove(vfi);
                         break;

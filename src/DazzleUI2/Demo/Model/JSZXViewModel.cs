@@ -164,9 +164,9 @@ namespace DazzleUI2.Demo.Model
         /// </summary>
         private void GetResult()
         {
-            foreach (VoiceFileInfo tempFile in VoiceFiles)
+            foreach (VoiceFileInfo vfi in VoiceFiles)
             {
-                LfasrSDKUtil.GetS2TResult(tempFile);
+                LfasrSDKUtil.GetS2TResult(vfi);
             }
         }
 
@@ -175,9 +175,9 @@ namespace DazzleUI2.Demo.Model
         /// </summary>
         private void SendS2t()
         {
-            foreach (VoiceFileInfo tempFile in VoiceFiles)
+            foreach (VoiceFileInfo vfi in VoiceFiles)
             {
-                LfasrSDKUtil.SendS2T(tempFile, null);
+                LfasrSDKUtil.SendS2T(vfi, null);
             }
         }
 
@@ -186,14 +186,14 @@ namespace DazzleUI2.Demo.Model
         /// </summary>
         private void TransferFormat()
         {
-            foreach (VoiceFileInfo tempFile in VoiceFiles)
+            foreach (VoiceFileInfo vfi in VoiceFiles)
             {
                 // tempPath is reset to the original path, so only files converted in this run
                 // point at a temp MP3.
-                tempFile.tempPath = tempFile.Path;
-                if (notSupported(tempFile))
+                vfi.tempPath = vfi.Path;
+                if (notSupported(vfi))
                 {
-                    DoTransferFormat(tempFile);
+                    DoTransferFormat(vfi);
                 }
             }
         }
@@ -261,16 +261,16 @@ namespace DazzleUI2.Demo.Model
                 _needTS = TimeSpan.Zero;
                 foreach (var p in paths)
                 {
-                    VoiceFileInfo tempFile = new VoiceFileInfo();
-                    tempFile.Path = p;
-                    tempFile.Status = "新添加";
-                    tempFile.Len = FFmpegUtil.GetVideoDuration(p);
+                    VoiceFileInfo vfi = new VoiceFileInfo();
+                    vfi.Path = p;
+                    vfi.Status = "新添加";
+                    vfi.Len = FFmpegUtil.GetVideoDuration(p);
                     // Name is everything after the last backslash.
-                    tempFile.Name = tempFile.Path.Substring(tempFile.Path.LastIndexOf("\\") + 1);
-                    tempFile.tempPath = tempFile.Path;
-                    tempFile.tempLen = tempFile.Len;
-                    VoiceFiles.Add(tempFile);
-                    _needTS = _needTS.Add(tempFile.Len);
+                    vfi.Name = vfi.Path.Substring(vfi.Path.LastIndexOf("\\") + 1);
+                    vfi.tempPath = vfi.Path;
+                    vfi.tempLen = vfi.Len;
+                    VoiceFiles.Add(vfi);
+                    _needTS = _needTS.Add(vfi.Len);
                 }
                 // Files stay listed, but translation stays disabled until enough time is
                 // available.

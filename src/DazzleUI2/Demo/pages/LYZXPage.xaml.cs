@@ -50,14 +50,13 @@ namespace DazzleUI2.Demo.pages
         private IAsyncResult running;
 
         /// <summary>
-        /// The native entry point is "speech_to_text" although the managed name reads
-        /// text_to_speech; it returns a pointer to an ANSI string that is read with
+        /// Returns a pointer to an ANSI string that is read with
         /// PtrToStringAnsi.
         /// </summary>
         [DllImport("Win32Project2.dll", EntryPoint = "speech_to_text", CharSet = CharSet.Ansi, SetLastError = true,
           CallingConvention = CallingConvention.StdCall)]
 
-        private static extern IntPtr text_to_speech(string login_params, string session_begin_params, string filePath);
+        private static extern IntPtr speech_to_text(string login_params, string session_begin_params, string filePath);
 
         [System.Runtime.InteropServices.DllImport("Win32Project2.dll", EntryPoint = "test1", CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         static extern int test1(int a, int b, int c);
@@ -503,7 +502,7 @@ namespace DazzleUI2.Demo.pages
                 // segment overwrites the clip left by any earlier segment with the same start.
                 string path = string.Format(@"temp\{0}-{1}-{2}.wav", timeSpan1.Hours, timeSpan1.Minutes, timeSpan1.Seconds);
                 FFmpegUtil.GetSegment(vfi.tempPath, path, timeSpan1, timeSpan2, false);
-                string onebest = Marshal.PtrToStringAnsi(text_to_speech(login_params, session_begin_params, path));
+                string onebest = Marshal.PtrToStringAnsi(speech_to_text(login_params, session_begin_params, path));
                 result.Onebest = onebest;
 
                 //展示分割语音结果文字

@@ -502,8 +502,7 @@ namespace DazzleUI2.Demo.pages
                 // segment overwrites the clip left by any earlier segment with the same start.
                 string path = string.Format(@"temp\{0}-{1}-{2}.wav", timeSpan1.Hours, timeSpan1.Minutes, timeSpan1.Seconds);
                 FFmpegUtil.GetSegment(vfi.tempPath, path, timeSpan1, timeSpan2, false);
-                string onebest = Marshal.PtrToStringAnsi(speech_to_text(login_params, session_begin_params, path));
-                result.Onebest = onebest;
+                result.Onebest = Marshal.PtrToStringAnsi(speech_to_text(login_params, session_begin_params, path));
 
                 //展示分割语音结果文字
                 showSpeech2TextPart(result, vfi);
@@ -518,7 +517,7 @@ namespace DazzleUI2.Demo.pages
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     MessageBox.Show("出错了：" + ex.Message);
-                }), DispatcherPriority.SystemIdle); ;
+                }), DispatcherPriority.SystemIdle);
             }
             return null;
         }

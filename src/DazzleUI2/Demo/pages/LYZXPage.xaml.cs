@@ -406,7 +406,7 @@ namespace DazzleUI2.Demo.pages
                     return;
                 }
             }
-            // For example, "a.mp3" becomes temp\atemptemp.wav? No: it becomes temp\atemp.wav.
+            // For example, "a.mp3" becomes temp\atemp.wav.
             // Files that share a base name write to the same temp file.
             vfi.tempPath =
               string.Format(@"temp\{0}" + "temp.wav",

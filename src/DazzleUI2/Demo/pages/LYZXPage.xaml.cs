@@ -483,25 +483,25 @@ namespace DazzleUI2.Demo.pages
         /// 转写一段区域
         /// </summary>
         /// <param name="vfi"></param>
-        /// <param name="timeSpan1"></param>
-        /// <param name="timeSpan2"></param>
+        /// <param name="begin"></param>
+        /// <param name="end"></param>
         /// <returns></returns>
-        private DataResult doSpeech2TextPart(VoiceFileInfo vfi, TimeSpan timeSpan1, TimeSpan timeSpan2)
+        private DataResult doSpeech2TextPart(VoiceFileInfo vfi, TimeSpan begin, TimeSpan end)
         {
             try
             {
-                if (timeSpan1.CompareTo(timeSpan2) > 0)
+                if (begin.CompareTo(end) > 0)
                 {
                     return null;
                 }
-                showProgress(vfi, timeSpan1);
+                showProgress(vfi, begin);
                 DataResult result = new DataResult();
-                result.Bg = (int)timeSpan1.TotalMilliseconds;
-                result.Ed = (int)timeSpan2.TotalMilliseconds;
+                result.Bg = (int)begin.TotalMilliseconds;
+                result.Ed = (int)end.TotalMilliseconds;
                 // Clip names come only from the start time's hours, minutes and seconds, so each
                 // segment overwrites the clip left by any earlier segment with the same start.
-                string path = string.Format(@"temp\{0}-{1}-{2}.wav", timeSpan1.Hours, timeSpan1.Minutes, timeSpan1.Seconds);
-                FFmpegUtil.GetSegment(vfi.tempPath, path, timeSpan1, timeSpan2, false);
+                string path = string.Format(@"temp\{0}-{1}-{2}.wav", begin.Hours, begin.Minutes, begin.Seconds);
+                FFmpegUtil.GetSegment(vfi.tempPath, path, begin, end, false);
                 result.Onebest = Marshal.PtrToStringAnsi(speech_to_text(login_params, session_begin_params, path));
 
                 //展示分割语音结果文字
@@ -509,7 +509,7 @@ namespace DazzleUI2.Demo.pages
 
                 // Progress is reported before and after each segment, using the segment's end time
                 // as the position reached.
-                showProgress(vfi, timeSpan2);
+                showProgress(vfi, end);
                 return result;
             }
             catch (Exception ex)
@@ -522,13 +522,13 @@ namespace DazzleUI2.Demo.pages
             return null;
         }
 
-        private void showProgress(VoiceFileInfo vfi, TimeSpan timeSpan2)
+        private void showProgress(VoiceFileInfo vfi, TimeSpan position)
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 // Percentage of elapsed seconds to total length. For example, 15 s of a 60 s file
                 // gives 25.
-                int n = (int)(timeSpan2.TotalSeconds / vfi.Len.TotalSeconds * 100);
+                int n = (int)(position.TotalSeconds / vfi.Len.TotalSeconds * 100);
                 statusProgressbar.Value = n;
                 msgTextBlock.Text = n + "%";
             }), DispatcherPriority.SystemIdle);

@@ -465,11 +465,11 @@ namespace DazzleUI2.Demo.pages
                 voiceFileInfo.operateTime = System.DateTime.Now.ToShortDateString() + " " + System.DateTime.Now.ToShortTimeString();
                 UIShell.WpfShellPlugin.OperateSaveFile.saveLog(voiceFileInfo);
                 //log到阿里
-                var javaStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
+                var jsonStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
                 // The same JSON is kept in the local log and sent to the remote log, tagged with
                 // the registration code and time.
-                UIShell.WpfShellPlugin.OperateSaveFile.saveLog(Properties.Settings.Default.RegisterCode+"-"+System.DateTime.Now.ToString()+"-ali"+javaStr);
-                log.AlibabaLog.PutData(log.AlibabaLog.Lyzx2, javaStr, "s2t");
+                UIShell.WpfShellPlugin.OperateSaveFile.saveLog(Properties.Settings.Default.RegisterCode+"-"+System.DateTime.Now.ToString()+"-ali"+jsonStr);
+                log.AlibabaLog.PutData(log.AlibabaLog.Lyzx2, jsonStr, "s2t");
             }
             catch (Exception ex)
             {
@@ -534,8 +534,8 @@ namespace DazzleUI2.Demo.pages
                     voiceFileInfo.Taskid = string.Join(";", sendodss.ToArray());
                 }
                 voiceFileInfo.Status = "转写中";
-                var javaStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
-                UIShell.WpfShellPlugin.OperateSaveFile.saveLog(Properties.Settings.Default.RegisterCode+"-"+System.DateTime.Now.ToString()+"-ali"+javaStr);
+                var jsonStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
+                UIShell.WpfShellPlugin.OperateSaveFile.saveLog(Properties.Settings.Default.RegisterCode+"-"+System.DateTime.Now.ToString()+"-ali"+jsonStr);
             }
             catch (Exception ex)
             {
@@ -645,8 +645,8 @@ namespace DazzleUI2.Demo.pages
 
                 voiceFileInfo.Status = "加载完成";
 
-                var javaStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
-                UIShell.WpfShellPlugin.OperateSaveFile.saveLog(Properties.Settings.Default.RegisterCode+"-"+System.DateTime.Now.ToString()+"-ali"+javaStr);
+                var jsonStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
+                UIShell.WpfShellPlugin.OperateSaveFile.saveLog(Properties.Settings.Default.RegisterCode+"-"+System.DateTime.Now.ToString()+"-ali"+jsonStr);
             } catch (Exception ex)
             {
                 Dispatcher.BeginInvoke((Action)(() =>

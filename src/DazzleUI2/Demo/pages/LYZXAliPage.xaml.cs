@@ -510,28 +510,28 @@ namespace DazzleUI2.Demo.pages
                 else if ("nls-service-multi-domain".Equals(appKeyAli) || "nls-service-telephone8khz".Equals(appKeyAli))
                 {
                     var oss = voiceFileInfo.ossid.Split(';');
-                    var sendodss = new List<string>();
+                    var taskIds = new List<string>();
                     foreach (var item in oss)
                     {
                         var uri = PutObjectSample.PresignedUri(item);
                         string sendtaskId = PutObjectSample.sendFile(appKeyAli, uri.AbsoluteUri);
-                        sendodss.Add(sendtaskId);
+                        taskIds.Add(sendtaskId);
                     }
                     // Task ids are joined with ';' in the same order as the segments. `getResult`
                     // passes each position as the segment index, so the order must match `ossid`.
-                    voiceFileInfo.Taskid = string.Join(";", sendodss.ToArray());
+                    voiceFileInfo.Taskid = string.Join(";", taskIds.ToArray());
                 }
                 else if ("baidu_audio_file".Equals(appKeyAli))
                 {
                     var oss = voiceFileInfo.ossid.Split(';');
-                    var sendodss = new List<string>();
+                    var taskIds = new List<string>();
                     foreach (var item in oss)
                     {
                         var uri = PutObjectSample.PresignedUri(item);
                         string sendtaskId = MyTask.baidu.AudioFileTranslate.createTask(Properties.Settings.Default.RegisterCode, uri.AbsoluteUri, voiceFileInfo);
-                        sendodss.Add(sendtaskId);
+                        taskIds.Add(sendtaskId);
                     }
-                    voiceFileInfo.Taskid = string.Join(";", sendodss.ToArray());
+                    voiceFileInfo.Taskid = string.Join(";", taskIds.ToArray());
                 }
                 voiceFileInfo.Status = "转写中";
                 var jsonStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
@@ -607,7 +607,7 @@ namespace DazzleUI2.Demo.pages
                     {
                         segCount++;
                     }
-                    var ossies = new List<string>();
+                    var ossIds = new List<string>();
                     for (int i = 1; i < segCount+1; i++)
                     {
                         TimeSpan start = TimeSpan.FromMinutes(60 * (i-1));
@@ -635,11 +635,11 @@ namespace DazzleUI2.Demo.pages
                         // must be uploaded before the next file overwrites it.
                         var segLen = string.Format(@"temp\{0}-{1}-{2}.mp3", start.Hours, start.Minutes, start.Seconds);
                         FFmpegUtil.GetSegment(voiceFileInfo.tempPath, segLen, start, end, true);
-                        ossies.Add(PutObjectSample.PutObjectWithHeader(segLen));
+                        ossIds.Add(PutObjectSample.PutObjectWithHeader(segLen));
                     }
                     // `ossid` holds the object keys joined with ';' in segment order. `sendFile`
                     // and `deleteOss` split it the same way.
-                    voiceFileInfo.ossid = string.Join(";", ossies.ToArray());
+                    voiceFileInfo.ossid = string.Join(";", ossIds.ToArray());
 
                 }
 

@@ -633,9 +633,9 @@ namespace DazzleUI2.Demo.pages
                         // The segment file is named from its start time. For example, the second
                         // hour becomes temp\1-0-0.mp3. Names repeat across files, so each segment
                         // must be uploaded before the next file overwrites it.
-                        var segLen = string.Format(@"temp\{0}-{1}-{2}.mp3", start.Hours, start.Minutes, start.Seconds);
-                        FFmpegUtil.GetSegment(voiceFileInfo.tempPath, segLen, start, end, true);
-                        ossIds.Add(PutObjectSample.PutObjectWithHeader(segLen));
+                        var segPath = string.Format(@"temp\{0}-{1}-{2}.mp3", start.Hours, start.Minutes, start.Seconds);
+                        FFmpegUtil.GetSegment(voiceFileInfo.tempPath, segPath, start, end, true);
+                        ossIds.Add(PutObjectSample.PutObjectWithHeader(segPath));
                     }
                     // `ossid` holds the object keys joined with ';' in segment order. `sendFile`
                     // and `deleteOss` split it the same way.

@@ -795,14 +795,14 @@ namespace DazzleUI2.Demo.pages
         {
             try
             {
-                var curVM = dataGrid.SelectedItem as VoiceFileInfo;
-                if (curVM == null)
+                var vfi = dataGrid.SelectedItem as VoiceFileInfo;
+                if (vfi == null)
                 {
                     // With nothing selected, the first row is used.
                     dataGrid.SelectedIndex = 0;
-                    curVM = dataGrid.SelectedItem as VoiceFileInfo;
+                    vfi = dataGrid.SelectedItem as VoiceFileInfo;
                 }
-                System.Diagnostics.Process.Start(curVM.Path);
+                System.Diagnostics.Process.Start(vfi.Path);
             }
             catch (Exception msg)
             {
@@ -814,14 +814,14 @@ namespace DazzleUI2.Demo.pages
         {
             try
             {
-                var curVM = dataGrid.SelectedItem as VoiceFileInfo;
-                if (curVM == null)
+                var vfi = dataGrid.SelectedItem as VoiceFileInfo;
+                if (vfi == null)
                 {
                     dataGrid.SelectedIndex = 0;
-                    curVM = dataGrid.SelectedItem as VoiceFileInfo;
+                    vfi = dataGrid.SelectedItem as VoiceFileInfo;
                 }
                 // The result document is named after the full audio path plus a fixed suffix.
-                string docName = curVM.Path + "-文稿-转写结果.doc";
+                string docName = vfi.Path + "-文稿-转写结果.doc";
                 if (File.Exists(docName))
                 {
                     System.Diagnostics.Process.Start(docName);
@@ -841,18 +841,18 @@ namespace DazzleUI2.Demo.pages
         {
             try
             {
-                var curVM = dataGrid.SelectedItem as VoiceFileInfo;
-                if (curVM == null)
+                var vfi = dataGrid.SelectedItem as VoiceFileInfo;
+                if (vfi == null)
                 {
                     dataGrid.SelectedIndex = 0;
-                    curVM = dataGrid.SelectedItem as VoiceFileInfo;
+                    vfi = dataGrid.SelectedItem as VoiceFileInfo;
                 }
-                if (curVM == null)
+                if (vfi == null)
                 {
                     MessageBox.Show("没有录音文件");
                     return;
                 }
-                EditWindow win = new EditWindow(curVM);
+                EditWindow win = new EditWindow(vfi);
                 win.ShowDialog();
             }
             catch (Exception ex)

@@ -739,10 +739,10 @@ namespace DazzleUI2.Demo.pages
                 DoShowProgress(0);
                 progressGrid.Visibility = Visibility.Collapsed;
             }
-            catch (Exception msg)
+            catch (Exception ex)
             {
                 _li.Clear();
-                MessageBox.Show(string.Format("Not a supported input file ({0})", msg.Message));
+                MessageBox.Show(string.Format("Not a supported input file ({0})", ex.Message));
                 try
                 {
                     System.Diagnostics.Process.Start("https://www.speechvendor.example/notsupport.html");
@@ -782,11 +782,11 @@ namespace DazzleUI2.Demo.pages
 
             }
 
-            catch (Exception msg)
+            catch (Exception ex)
 
             {
 
-                Console.WriteLine(msg.Message);
+                Console.WriteLine(ex.Message);
 
             }
         }
@@ -804,9 +804,9 @@ namespace DazzleUI2.Demo.pages
                 }
                 System.Diagnostics.Process.Start(vfi.Path);
             }
-            catch (Exception msg)
+            catch (Exception ex)
             {
-                Console.WriteLine(msg.Message);
+                Console.WriteLine(ex.Message);
             }
         }
 
@@ -831,9 +831,9 @@ namespace DazzleUI2.Demo.pages
                     MessageBox.Show("不存在该语音文件对应的转写结果");
                 }
             }
-            catch (Exception msg)
+            catch (Exception ex)
             {
-                Console.WriteLine(msg.Message);
+                Console.WriteLine(ex.Message);
             }
         }
 

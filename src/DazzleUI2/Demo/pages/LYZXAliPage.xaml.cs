@@ -188,61 +188,46 @@ namespace DazzleUI2.Demo.pages
                     progressBgImg.Width = width - 48;
                     progressImg.Width = 0;
 
-                    BitmapImage b1 = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
-                    num1Img.Source = b1;
-                    BitmapImage b2 = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
-                    num2Img.Source = b2;
-                    BitmapImage b3 = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
-                    num3Img.Source = b3;
-                    BitmapImage b4 = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
-                    num4Img.Source = b4;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
+                    num4Img.Source = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.ChangeFile:
                     msg = string.Format("转写预计需要时间：{0}  正在将文件转为合适的格式，如耗时较长，可手工处理", _needTS.ToString("hh\\:mm\\:ss"));
                     progressBgImg.Margin = new Thickness(width / 3, 0, 0, 0);
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
-                    BitmapImage b11 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = b11;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.LoadingFile:
                     msg = string.Format("转写预计需要时间：{0}  正在加载文件", _needTS.ToString("hh\\:mm\\:ss"));
                     progressBgImg.Margin = new Thickness(width / 3, 0, 0, 0);
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
-                    BitmapImage b21 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = b21;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.Loaded:
                     progressBgImg.Margin = new Thickness(width / 3, 0, 0, 0);
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
-                    BitmapImage b31 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = b31;
-                    BitmapImage b32 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = b32;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ting:
                     progressBgImg.Width = 0;
                     progressImg.Width = width - 48;
-                    BitmapImage b41 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = b41;
-                    BitmapImage b42 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = b42;
-                    BitmapImage b43 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    num3Img.Source = b43;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ted:
                     progressBgImg.Width = 0;
                     progressImg.Width = width - 48;
-                    BitmapImage b51 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = b51;
-                    BitmapImage b52 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = b52;
-                    BitmapImage b53 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    num3Img.Source = b53;
-                    BitmapImage b54 = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
-                    num4Img.Source = b54;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
+                    num4Img.Source = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
                     // The timer stops here once the finished state is shown, so no more ticks
                     // change the text.
                     if (dispatcherTimer != null)

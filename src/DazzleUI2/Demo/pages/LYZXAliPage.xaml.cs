@@ -40,11 +40,11 @@ namespace DazzleUI2.Demo.pages
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void enBtn_Checked(object sender, RoutedEventArgs e)
+        private void generalChineseBtn_Checked(object sender, RoutedEventArgs e)
         {
             appKeyAli = "通用中文识别模型";
         }
-        private void shurufa16khzBtn_Checked(object sender, RoutedEventArgs e)
+        private void generalEnglishBtn_Checked(object sender, RoutedEventArgs e)
         {
             appKeyAli = "通用英文识别模型";
         }

@@ -94,8 +94,8 @@ namespace DazzleUI2.Demo.pages
             // idle priority.
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                nihaoTest.Text += (e.result);
-                if ("。".Equals(e.result)) nihaoTest.Text += "\r\n";
+                resultRun.Text += (e.result);
+                if ("。".Equals(e.result)) resultRun.Text += "\r\n";
                 this.richTextBox.ScrollToEnd();
             }), DispatcherPriority.SystemIdle);
             return;

@@ -14,8 +14,7 @@ namespace DazzleUI2.Demo.pages
             InitializeComponent();
             // Every page instance gets its own capture view model. XAML bindings resolve against
             // it through the DataContext.
-            WasapiCaptureViewModel wcvm = new WasapiCaptureViewModel();
-            DataContext = wcvm;
+            DataContext = new WasapiCaptureViewModel();
         }
         
     }

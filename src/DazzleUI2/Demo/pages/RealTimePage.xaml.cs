@@ -142,7 +142,7 @@ namespace DazzleUI2.Demo.pages
                 string resultContent = (string)this.Dispatcher.Invoke(new Func<string>(() =>
                     new TextRange(richTextBox.Document.ContentStart, richTextBox.Document.ContentEnd).Text));
                 //写入txt
-                string dir = Path.Combine(Path.GetTempPath(), "SelbeVexAudio");
+                string dir = RealTimeViewModel.AudioFolder;
                 string path = Path.Combine(dir, docName);
 
                 // The .txt name comes from replacing ".doc", so a ".doc" earlier in the name is

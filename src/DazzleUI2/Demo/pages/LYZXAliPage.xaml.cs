@@ -40,11 +40,11 @@ namespace DazzleUI2.Demo.pages
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void enBtn_Checked(object sender, RoutedEventArgs e)
+        private void generalChineseBtn_Checked(object sender, RoutedEventArgs e)
         {
             appKeyAli = "通用中文识别模型";
         }
-        private void shurufa16khzBtn_Checked(object sender, RoutedEventArgs e)
+        private void generalEnglishBtn_Checked(object sender, RoutedEventArgs e)
         {
             appKeyAli = "通用英文识别模型";
         }
@@ -188,61 +188,46 @@ namespace DazzleUI2.Demo.pages
                     progressBgImg.Width = width - 48;
                     progressImg.Width = 0;
 
-                    BitmapImage b1 = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
-                    num1Img.Source = b1;
-                    BitmapImage b2 = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
-                    num2Img.Source = b2;
-                    BitmapImage b3 = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
-                    num3Img.Source = b3;
-                    BitmapImage b4 = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
-                    num4Img.Source = b4;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
+                    num4Img.Source = new BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.ChangeFile:
                     msg = string.Format("转写预计需要时间：{0}  正在将文件转为合适的格式，如耗时较长，可手工处理", _needTS.ToString("hh\\:mm\\:ss"));
                     progressBgImg.Margin = new Thickness(width / 3, 0, 0, 0);
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
-                    BitmapImage b11 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = b11;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.LoadingFile:
                     msg = string.Format("转写预计需要时间：{0}  正在加载文件", _needTS.ToString("hh\\:mm\\:ss"));
                     progressBgImg.Margin = new Thickness(width / 3, 0, 0, 0);
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
-                    BitmapImage b21 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = b21;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.Loaded:
                     progressBgImg.Margin = new Thickness(width / 3, 0, 0, 0);
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
-                    BitmapImage b31 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = b31;
-                    BitmapImage b32 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = b32;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ting:
                     progressBgImg.Width = 0;
                     progressImg.Width = width - 48;
-                    BitmapImage b41 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = b41;
-                    BitmapImage b42 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = b42;
-                    BitmapImage b43 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    num3Img.Source = b43;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ted:
                     progressBgImg.Width = 0;
                     progressImg.Width = width - 48;
-                    BitmapImage b51 = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = b51;
-                    BitmapImage b52 = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = b52;
-                    BitmapImage b53 = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    num3Img.Source = b53;
-                    BitmapImage b54 = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
-                    num4Img.Source = b54;
+                    num1Img.Source = new BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                    num3Img.Source = new BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
+                    num4Img.Source = new BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
                     // The timer stops here once the finished state is shown, so no more ticks
                     // change the text.
                     if (dispatcherTimer != null)
@@ -465,11 +450,11 @@ namespace DazzleUI2.Demo.pages
                 voiceFileInfo.operateTime = System.DateTime.Now.ToShortDateString() + " " + System.DateTime.Now.ToShortTimeString();
                 UIShell.WpfShellPlugin.OperateSaveFile.saveLog(voiceFileInfo);
                 //log到阿里
-                var javaStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
+                var jsonStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
                 // The same JSON is kept in the local log and sent to the remote log, tagged with
                 // the registration code and time.
-                UIShell.WpfShellPlugin.OperateSaveFile.saveLog(Properties.Settings.Default.RegisterCode+"-"+System.DateTime.Now.ToString()+"-ali"+javaStr);
-                log.AlibabaLog.PutData(log.AlibabaLog.Lyzx2, javaStr, "s2t");
+                UIShell.WpfShellPlugin.OperateSaveFile.saveLog(Properties.Settings.Default.RegisterCode+"-"+System.DateTime.Now.ToString()+"-ali"+jsonStr);
+                log.AlibabaLog.PutData(log.AlibabaLog.Lyzx2, jsonStr, "s2t");
             }
             catch (Exception ex)
             {
@@ -510,32 +495,32 @@ namespace DazzleUI2.Demo.pages
                 else if ("nls-service-multi-domain".Equals(appKeyAli) || "nls-service-telephone8khz".Equals(appKeyAli))
                 {
                     var oss = voiceFileInfo.ossid.Split(';');
-                    var sendodss = new List<string>();
+                    var taskIds = new List<string>();
                     foreach (var item in oss)
                     {
                         var uri = PutObjectSample.PresignedUri(item);
                         string sendtaskId = PutObjectSample.sendFile(appKeyAli, uri.AbsoluteUri);
-                        sendodss.Add(sendtaskId);
+                        taskIds.Add(sendtaskId);
                     }
                     // Task ids are joined with ';' in the same order as the segments. `getResult`
                     // passes each position as the segment index, so the order must match `ossid`.
-                    voiceFileInfo.Taskid = string.Join(";", sendodss.ToArray());
+                    voiceFileInfo.Taskid = string.Join(";", taskIds.ToArray());
                 }
                 else if ("baidu_audio_file".Equals(appKeyAli))
                 {
                     var oss = voiceFileInfo.ossid.Split(';');
-                    var sendodss = new List<string>();
+                    var taskIds = new List<string>();
                     foreach (var item in oss)
                     {
                         var uri = PutObjectSample.PresignedUri(item);
                         string sendtaskId = MyTask.baidu.AudioFileTranslate.createTask(Properties.Settings.Default.RegisterCode, uri.AbsoluteUri, voiceFileInfo);
-                        sendodss.Add(sendtaskId);
+                        taskIds.Add(sendtaskId);
                     }
-                    voiceFileInfo.Taskid = string.Join(";", sendodss.ToArray());
+                    voiceFileInfo.Taskid = string.Join(";", taskIds.ToArray());
                 }
                 voiceFileInfo.Status = "转写中";
-                var javaStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
-                UIShell.WpfShellPlugin.OperateSaveFile.saveLog(Properties.Settings.Default.RegisterCode+"-"+System.DateTime.Now.ToString()+"-ali"+javaStr);
+                var jsonStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
+                UIShell.WpfShellPlugin.OperateSaveFile.saveLog(Properties.Settings.Default.RegisterCode+"-"+System.DateTime.Now.ToString()+"-ali"+jsonStr);
             }
             catch (Exception ex)
             {
@@ -607,7 +592,7 @@ namespace DazzleUI2.Demo.pages
                     {
                         segCount++;
                     }
-                    var ossies = new List<string>();
+                    var ossIds = new List<string>();
                     for (int i = 1; i < segCount+1; i++)
                     {
                         TimeSpan start = TimeSpan.FromMinutes(60 * (i-1));
@@ -633,20 +618,20 @@ namespace DazzleUI2.Demo.pages
                         // The segment file is named from its start time. For example, the second
                         // hour becomes temp\1-0-0.mp3. Names repeat across files, so each segment
                         // must be uploaded before the next file overwrites it.
-                        var segLen = string.Format(@"temp\{0}-{1}-{2}.mp3", start.Hours, start.Minutes, start.Seconds);
-                        FFmpegUtil.GetSegment(voiceFileInfo.tempPath, segLen, start, end, true);
-                        ossies.Add(PutObjectSample.PutObjectWithHeader(segLen));
+                        var segPath = string.Format(@"temp\{0}-{1}-{2}.mp3", start.Hours, start.Minutes, start.Seconds);
+                        FFmpegUtil.GetSegment(voiceFileInfo.tempPath, segPath, start, end, true);
+                        ossIds.Add(PutObjectSample.PutObjectWithHeader(segPath));
                     }
                     // `ossid` holds the object keys joined with ';' in segment order. `sendFile`
                     // and `deleteOss` split it the same way.
-                    voiceFileInfo.ossid = string.Join(";", ossies.ToArray());
+                    voiceFileInfo.ossid = string.Join(";", ossIds.ToArray());
 
                 }
 
                 voiceFileInfo.Status = "加载完成";
 
-                var javaStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
-                UIShell.WpfShellPlugin.OperateSaveFile.saveLog(Properties.Settings.Default.RegisterCode+"-"+System.DateTime.Now.ToString()+"-ali"+javaStr);
+                var jsonStr = Newtonsoft.Json.JsonConvert.SerializeObject(voiceFileInfo);
+                UIShell.WpfShellPlugin.OperateSaveFile.saveLog(Properties.Settings.Default.RegisterCode+"-"+System.DateTime.Now.ToString()+"-ali"+jsonStr);
             } catch (Exception ex)
             {
                 Dispatcher.BeginInvoke((Action)(() =>
@@ -739,10 +724,10 @@ namespace DazzleUI2.Demo.pages
                 DoShowProgress(0);
                 progressGrid.Visibility = Visibility.Collapsed;
             }
-            catch (Exception msg)
+            catch (Exception ex)
             {
                 _li.Clear();
-                MessageBox.Show(string.Format("Not a supported input file ({0})", msg.Message));
+                MessageBox.Show(string.Format("Not a supported input file ({0})", ex.Message));
                 try
                 {
                     System.Diagnostics.Process.Start("https://www.speechvendor.example/notsupport.html");
@@ -782,11 +767,11 @@ namespace DazzleUI2.Demo.pages
 
             }
 
-            catch (Exception msg)
+            catch (Exception ex)
 
             {
 
-                Console.WriteLine(msg.Message);
+                Console.WriteLine(ex.Message);
 
             }
         }
@@ -795,18 +780,18 @@ namespace DazzleUI2.Demo.pages
         {
             try
             {
-                var curVM = dataGrid.SelectedItem as VoiceFileInfo;
-                if (curVM == null)
+                var vfi = dataGrid.SelectedItem as VoiceFileInfo;
+                if (vfi == null)
                 {
                     // With nothing selected, the first row is used.
                     dataGrid.SelectedIndex = 0;
-                    curVM = dataGrid.SelectedItem as VoiceFileInfo;
+                    vfi = dataGrid.SelectedItem as VoiceFileInfo;
                 }
-                System.Diagnostics.Process.Start(curVM.Path);
+                System.Diagnostics.Process.Start(vfi.Path);
             }
-            catch (Exception msg)
+            catch (Exception ex)
             {
-                Console.WriteLine(msg.Message);
+                Console.WriteLine(ex.Message);
             }
         }
 
@@ -814,14 +799,14 @@ namespace DazzleUI2.Demo.pages
         {
             try
             {
-                var curVM = dataGrid.SelectedItem as VoiceFileInfo;
-                if (curVM == null)
+                var vfi = dataGrid.SelectedItem as VoiceFileInfo;
+                if (vfi == null)
                 {
                     dataGrid.SelectedIndex = 0;
-                    curVM = dataGrid.SelectedItem as VoiceFileInfo;
+                    vfi = dataGrid.SelectedItem as VoiceFileInfo;
                 }
                 // The result document is named after the full audio path plus a fixed suffix.
-                string docName = curVM.Path + "-文稿-转写结果.doc";
+                string docName = vfi.Path + "-文稿-转写结果.doc";
                 if (File.Exists(docName))
                 {
                     System.Diagnostics.Process.Start(docName);
@@ -831,9 +816,9 @@ namespace DazzleUI2.Demo.pages
                     MessageBox.Show("不存在该语音文件对应的转写结果");
                 }
             }
-            catch (Exception msg)
+            catch (Exception ex)
             {
-                Console.WriteLine(msg.Message);
+                Console.WriteLine(ex.Message);
             }
         }
 
@@ -841,18 +826,18 @@ namespace DazzleUI2.Demo.pages
         {
             try
             {
-                var curVM = dataGrid.SelectedItem as VoiceFileInfo;
-                if (curVM == null)
+                var vfi = dataGrid.SelectedItem as VoiceFileInfo;
+                if (vfi == null)
                 {
                     dataGrid.SelectedIndex = 0;
-                    curVM = dataGrid.SelectedItem as VoiceFileInfo;
+                    vfi = dataGrid.SelectedItem as VoiceFileInfo;
                 }
-                if (curVM == null)
+                if (vfi == null)
                 {
                     MessageBox.Show("没有录音文件");
                     return;
                 }
-                EditWindow win = new EditWindow(curVM);
+                EditWindow win = new EditWindow(vfi);
                 win.ShowDialog();
             }
             catch (Exception ex)

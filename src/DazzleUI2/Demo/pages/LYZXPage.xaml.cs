@@ -50,14 +50,13 @@ namespace DazzleUI2.Demo.pages
         private IAsyncResult running;
 
         /// <summary>
-        /// The native entry point is "speech_to_text" although the managed name reads
-        /// text_to_speech; it returns a pointer to an ANSI string that is read with
+        /// Returns a pointer to an ANSI string that is read with
         /// PtrToStringAnsi.
         /// </summary>
         [DllImport("Win32Project2.dll", EntryPoint = "speech_to_text", CharSet = CharSet.Ansi, SetLastError = true,
           CallingConvention = CallingConvention.StdCall)]
 
-        private static extern IntPtr text_to_speech(string login_params, string session_begin_params, string filePath);
+        private static extern IntPtr speech_to_text(string login_params, string session_begin_params, string filePath);
 
         [System.Runtime.InteropServices.DllImport("Win32Project2.dll", EntryPoint = "test1", CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         static extern int test1(int a, int b, int c);
@@ -407,7 +406,7 @@ namespace DazzleUI2.Demo.pages
                     return;
                 }
             }
-            // For example, "a.mp3" becomes temp\atemptemp.wav? No: it becomes temp\atemp.wav.
+            // For example, "a.mp3" becomes temp\atemp.wav.
             // Files that share a base name write to the same temp file.
             vfi.tempPath =
               string.Format(@"temp\{0}" + "temp.wav",
@@ -484,34 +483,33 @@ namespace DazzleUI2.Demo.pages
         /// 转写一段区域
         /// </summary>
         /// <param name="vfi"></param>
-        /// <param name="timeSpan1"></param>
-        /// <param name="timeSpan2"></param>
+        /// <param name="begin"></param>
+        /// <param name="end"></param>
         /// <returns></returns>
-        private DataResult doSpeech2TextPart(VoiceFileInfo vfi, TimeSpan timeSpan1, TimeSpan timeSpan2)
+        private DataResult doSpeech2TextPart(VoiceFileInfo vfi, TimeSpan begin, TimeSpan end)
         {
             try
             {
-                if (timeSpan1.CompareTo(timeSpan2) > 0)
+                if (begin.CompareTo(end) > 0)
                 {
                     return null;
                 }
-                showProgress(vfi, timeSpan1);
+                showProgress(vfi, begin);
                 DataResult result = new DataResult();
-                result.Bg = (int)timeSpan1.TotalMilliseconds;
-                result.Ed = (int)timeSpan2.TotalMilliseconds;
+                result.Bg = (int)begin.TotalMilliseconds;
+                result.Ed = (int)end.TotalMilliseconds;
                 // Clip names come only from the start time's hours, minutes and seconds, so each
                 // segment overwrites the clip left by any earlier segment with the same start.
-                string path = string.Format(@"temp\{0}-{1}-{2}.wav", timeSpan1.Hours, timeSpan1.Minutes, timeSpan1.Seconds);
-                FFmpegUtil.GetSegment(vfi.tempPath, path, timeSpan1, timeSpan2, false);
-                string onebest = Marshal.PtrToStringAnsi(text_to_speech(login_params, session_begin_params, path));
-                result.Onebest = onebest;
+                string path = string.Format(@"temp\{0}-{1}-{2}.wav", begin.Hours, begin.Minutes, begin.Seconds);
+                FFmpegUtil.GetSegment(vfi.tempPath, path, begin, end, false);
+                result.Onebest = Marshal.PtrToStringAnsi(speech_to_text(login_params, session_begin_params, path));
 
                 //展示分割语音结果文字
                 showSpeech2TextPart(result, vfi);
 
                 // Progress is reported before and after each segment, using the segment's end time
                 // as the position reached.
-                showProgress(vfi, timeSpan2);
+                showProgress(vfi, end);
                 return result;
             }
             catch (Exception ex)
@@ -519,18 +517,18 @@ namespace DazzleUI2.Demo.pages
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     MessageBox.Show("出错了：" + ex.Message);
-                }), DispatcherPriority.SystemIdle); ;
+                }), DispatcherPriority.SystemIdle);
             }
             return null;
         }
 
-        private void showProgress(VoiceFileInfo vfi, TimeSpan timeSpan2)
+        private void showProgress(VoiceFileInfo vfi, TimeSpan position)
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 // Percentage of elapsed seconds to total length. For example, 15 s of a 60 s file
                 // gives 25.
-                int n = (int)(timeSpan2.TotalSeconds / vfi.Len.TotalSeconds * 100);
+                int n = (int)(position.TotalSeconds / vfi.Len.TotalSeconds * 100);
                 statusProgressbar.Value = n;
                 msgTextBlock.Text = n + "%";
             }), DispatcherPriority.SystemIdle);

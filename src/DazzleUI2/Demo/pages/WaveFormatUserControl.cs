@@ -128,7 +128,7 @@ namespace DazzleUI2.Demo.pages
         /// The play state is read from the button text. The strings set here and in
         /// mediaElement_MediaEnded must match these comparisons exactly.
         /// </summary>
-        private void palyBtn_Click(object sender, RoutedEventArgs e)
+        private void playBtn_Click(object sender, RoutedEventArgs e)
         {
             // Trim lets the leading-space " 播 放" from the XAML and from the pause branch match.
             if (playTextBlock.Text.Trim() == "播 放")
@@ -409,7 +409,7 @@ namespace DazzleUI2.Demo.pages
 
         internal void playOrPause()
         {
-            palyBtn_Click(null, null);
+            playBtn_Click(null, null);
         }
         private void mediaElement_MediaEnded(object sender, RoutedEventArgs e)
         {

@@ -76,7 +76,7 @@ namespace DemoRichText.Model
                     richFormat = new UnderLineRichFormat();
                     break;
                 default:
-                    richFormat = new DefaultRickFormat();
+                    richFormat = new DefaultRichFormat();
                     break;
             }
             return richFormat;
@@ -86,7 +86,7 @@ namespace DemoRichText.Model
     /// <summary>
     /// 缺省的
     /// </summary>
-    public class DefaultRickFormat : BaseRichFormat
+    public class DefaultRichFormat : BaseRichFormat
     {
         public override void SetFormat(RichTextBox rtbInfo)
         {

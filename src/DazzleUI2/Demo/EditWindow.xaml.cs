@@ -751,7 +751,7 @@ namespace DazzleUI2.Demo
             }
         }
 
-        private void bntPrint_Click(object sender, RoutedEventArgs e)
+        private void btnPrint_Click(object sender, RoutedEventArgs e)
         {
             PrintDialog prntDlg = new PrintDialog();
 

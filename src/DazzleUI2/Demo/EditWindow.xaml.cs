@@ -343,18 +343,18 @@ namespace DazzleUI2.Demo
             {
                 //修改当前句子的样式
                 OldTxtStackPanel.Children.OfType<DataResultUserControl>().ElementAt(lastIndex).border.Background = Brushes.WhiteSmoke;//暂时没有别的颜色，就用白烟色显示非选中
-                DataResultUserControl obje = OldTxtStackPanel.Children.OfType<DataResultUserControl>().ElementAt(_curIndex);
+                DataResultUserControl dataResultUc = OldTxtStackPanel.Children.OfType<DataResultUserControl>().ElementAt(_curIndex);
 
                 // Transforming (0, offset) adds the current offset to the control's visible
                 // position. That gives its offset in the content, and the scroll then leaves it 50
                 // px below the top.
                 double a = MyScrollViewer.VerticalOffset;
                 Point p = new Point(0, a);
-                Point s = obje.TransformToVisual(MyScrollViewer).Transform(p);
+                Point s = dataResultUc.TransformToVisual(MyScrollViewer).Transform(p);
 
                 //确定当前滑条的位置
                 MyScrollViewer.ScrollToVerticalOffset(s.Y - 50);
-                obje.border.Background = Brushes.Yellow;
+                dataResultUc.border.Background = Brushes.Yellow;
             }
             catch (Exception)
             {
@@ -368,10 +368,10 @@ namespace DazzleUI2.Demo
 
         private void all2RightBtn_Click(object sender, RoutedEventArgs e)
         {
-            foreach (DataResultUserControl obje in OldTxtStackPanel.Children.OfType<DataResultUserControl>())
+            foreach (DataResultUserControl dataResultUc in OldTxtStackPanel.Children.OfType<DataResultUserControl>())
             {
                 // Texts are appended in panel order with no separator between sentences.
-                Editor.AppendText(obje.textBlock.Text);
+                Editor.AppendText(dataResultUc.textBox.Text);
             }
         }
 
@@ -525,13 +525,13 @@ namespace DazzleUI2.Demo
                 return;
 
             var word = SearchBox.Text;
-            foreach (DataResultUserControl obje in OldTxtStackPanel.Children.OfType<DataResultUserControl>())
+            foreach (DataResultUserControl dataResultUc in OldTxtStackPanel.Children.OfType<DataResultUserControl>())
             {
-                (obje.textBlock.Parent as Border).Background = Brushes.WhiteSmoke;
+                (dataResultUc.textBox.Parent as Border).Background = Brushes.WhiteSmoke;
                 // IndexOf(string) is case-sensitive and culture-sensitive.
-                if (obje.textBlock.Text.IndexOf(word) > -1)
+                if (dataResultUc.textBox.Text.IndexOf(word) > -1)
                 {
-                    (obje.textBlock.Parent as Border).Background = Brushes.YellowGreen;
+                    (dataResultUc.textBox.Parent as Border).Background = Brushes.YellowGreen;
                 }
             }
         }

@@ -22,15 +22,15 @@ namespace DazzleUI2.Demo.pages
             this.ew = ew;
             this.parent = oldTxtStackPanel;
             this.dr = dr;
-            textBlock.Text = dr.Onebest;
+            textBox.Text = dr.Onebest;
         }
         /// <summary>
-        /// This copies the current text block text back into the shared DataResult before returning
+        /// This copies the current text box text back into the shared DataResult before returning
         /// it, so the caller sees any edits.
         /// </summary>
         public DataResult getDataResult()
         {
-            dr.Onebest = textBlock.Text;           
+            dr.Onebest = textBox.Text;           
             return dr;
         }
 
@@ -43,11 +43,11 @@ namespace DazzleUI2.Demo.pages
         {
             // This syncs the edited text into the result first, so the export uses the text on
             // screen rather than the text from construction.
-            dr.Onebest = textBlock.Text;
+            dr.Onebest = textBox.Text;
             ew.export2R(dr,-1);
         }
 
-        private void TextBlock_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void border_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             try
             {
@@ -57,7 +57,7 @@ namespace DazzleUI2.Demo.pages
                foreach(DataResultUserControl d in parent.Children.OfType<DataResultUserControl>())//将所有的用户控件置为非选中状态颜色
                 {
                    
-                    (d as DataResultUserControl).border.Background = Brushes.WhiteSmoke;
+                    d.border.Background = Brushes.WhiteSmoke;
                 }
                 (sender as Border).Background = Brushes.Yellow;//选中此控件改变颜色
                 ew.play(dr);

@@ -586,12 +586,12 @@ namespace DazzleUI2.Demo
                     {
                         if (_curIndex > 0)
                         {
-                            var li = _curIndex;
+                            var lastIndex = _curIndex;
                             // The index moves before play and FlagContent, so both act on the new
                             // sentence while the old one is un-highlighted.
                             _curIndex--;
                             waveFormatUserControl.play(_li.ElementAt(_curIndex));
-                            FlagContent(li);
+                            FlagContent(lastIndex);
                         }
                     }
                 }
@@ -603,10 +603,10 @@ namespace DazzleUI2.Demo
                     {
                         if (_curIndex < _li.Count - 1)
                         {
-                            var li = _curIndex;
+                            var lastIndex = _curIndex;
                             _curIndex++;
                             waveFormatUserControl.play(_li.ElementAt(_curIndex));
-                            FlagContent(li);
+                            FlagContent(lastIndex);
                         }
                     }
                 }

@@ -40,7 +40,7 @@ namespace DazzleUI2.Demo.Tests
         }
 
         /// <summary>
-        /// EditWindow.ReadDataResult: four lines a block, times as SerializerDR parses them.
+        /// EditWindow.ReadDataResult: four lines a block, times as ParseDataResult parses them.
         /// </summary>
         private static List<DataResult> ReadAsTheEditor(string fileName)
         {

@@ -178,8 +178,8 @@ namespace DazzleUI2.Demo
                 {
                     // If the file ends partway through a block, ReadLine returns null for the
                     // missing lines. The exception then reaches the message box in Window_Loaded.
-                    DataResult dateResult = SerializerDR(index, sr.ReadLine(), sr.ReadLine(), sr.ReadLine());
-                    li.Add(dateResult);
+                    DataResult dataResult = ParseDataResult(index, sr.ReadLine(), sr.ReadLine(), sr.ReadLine());
+                    li.Add(dataResult);
                     index = sr.ReadLine();
                 }
             }
@@ -191,49 +191,49 @@ namespace DazzleUI2.Demo
         /// 序列化文本内容
         /// </summary>
         /// <param name="v"></param>
-        /// <param name="v1"></param>
+        /// <param name="timeLine"></param>
         /// <returns></returns>
-        private DataResult SerializerDR(string index, string v1, string v2, string v3)
+        private DataResult ParseDataResult(string index, string timeLine, string text, string blankLine)
         {
             DataResult dataResult = new DataResult();
 
             //00:00:09,720 --> 00:00:24,840
-            int j = v1.IndexOf("-->");
-            string start = v1.Substring(0, j).Trim();
+            int j = timeLine.IndexOf("-->");
+            string start = timeLine.Substring(0, j).Trim();
             // A time with colons but no comma leaves Bg at its default value.
             if (start.IndexOf(":") > -1)
             {
                 string[] arr = start.Split(',');
                 if (arr.Length > 1)
                 {
-                    int is2 = int.Parse(arr[1]);
+                    int bg = int.Parse(arr[1]);
                     string[] arr2 = arr[0].Split(':');
-                    is2 += (int.Parse(arr2[0]) * 60 * 60 + int.Parse(arr2[1]) * 60 + int.Parse(arr2[2])) * 1000;
-                    dataResult.Bg = is2;
+                    bg += (int.Parse(arr2[0]) * 60 * 60 + int.Parse(arr2[1]) * 60 + int.Parse(arr2[2])) * 1000;
+                    dataResult.Bg = bg;
                 }
             }
             else
             {
                 dataResult.Bg = int.Parse(start);
             }
-            string end = v1.Substring(j + 3).Trim();
+            string end = timeLine.Substring(j + 3).Trim();
             if (end.IndexOf(":") > -1)
             {
                 string[] arr = end.Split(',');
                 if (arr.Length > 1)
                 {
-                    int ie = int.Parse(arr[1]);
+                    int ed = int.Parse(arr[1]);
                     string[] arr2 = arr[0].Split(':');
-                    ie += (int.Parse(arr2[0]) * 60 * 60 + int.Parse(arr2[1]) * 60 + int.Parse(arr2[2])) * 1000;
-                    dataResult.Ed = ie;
+                    ed += (int.Parse(arr2[0]) * 60 * 60 + int.Parse(arr2[1]) * 60 + int.Parse(arr2[2])) * 1000;
+                    dataResult.Ed = ed;
                 }
             }
             else
             {
                 dataResult.Ed = int.Parse(end);
             }
-            // v3 is the blank separator line and is not stored.
-            dataResult.Onebest = v2;
+            // blankLine is the blank separator line and is not stored.
+            dataResult.Onebest = text;
             return dataResult;
         }
 

@@ -377,14 +377,14 @@ namespace DazzleUI2.Demo.pages
             }
             // The width is split into 20 equal intervals. Only labels 0, 3, …, 18 get a time, and
             // the rest keep "| ".
-            double scalePixLenList = canvasMain.ActualWidth / 20;
-            double scaleTimeList = vfi.Len.TotalSeconds / 20;
+            double scalePixLen = canvasMain.ActualWidth / 20;
+            double scaleTime = vfi.Len.TotalSeconds / 20;
             for (int i = 0; i < 20; i++)
             {
-                scales.ElementAt(i).Margin = new Thickness(i * scalePixLenList, canvasMain.ActualHeight - 15, 0, 0);
+                scales.ElementAt(i).Margin = new Thickness(i * scalePixLen, canvasMain.ActualHeight - 15, 0, 0);
                 if (i % 3 == 0)
                 {
-                    double time = scaleTimeList * i;
+                    double time = scaleTime * i;
                     TimeSpan ts = TimeSpan.FromSeconds(time);
                     // The format follows that label's own time, and later checks override earlier
                     // ones. 5 s shows "|0:5", 90 s shows "|1:30", and past an hour shows h:m:s.

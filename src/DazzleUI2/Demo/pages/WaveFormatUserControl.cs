@@ -112,7 +112,7 @@ namespace DazzleUI2.Demo.pages
 
                 // The handler ignores its arguments, so it is called with nulls to refresh msgTb
                 // and raise TimeChanged.
-                slider_ValueChanged(null, null);
+                showPosition(null, null);
             }
         }
 
@@ -400,7 +400,7 @@ namespace DazzleUI2.Demo.pages
                 }
             }
         }
-        private void slider_ValueChanged(object sender1, RoutedPropertyChangedEventArgs<double> e1)
+        private void showPosition(object sender1, RoutedPropertyChangedEventArgs<double> e1)
         {
             TimeSpan ts = mediaElement.Position;
             msgTb.Text = ts.ToString(@"h'时'm'分's'秒'");
@@ -453,7 +453,7 @@ namespace DazzleUI2.Demo.pages
             // This is the inverse of the tick: 150 px on a 600 px canvas with a 120 s file seeks
             // to 30 s.
             mediaElement.Position = TimeSpan.FromSeconds((nowLeft / canvasMain.ActualWidth) * vfi.Len.TotalSeconds);
-            slider_ValueChanged(null, null);
+            showPosition(null, null);
         }
         #endregion
     }

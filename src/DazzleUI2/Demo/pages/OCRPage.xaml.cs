@@ -154,9 +154,8 @@ namespace DazzleUI2.Demo.pages
 
         void DoShowProgress(int times)
         {
-            string bfto1 = "";
             // 已转写时间
-            string timeMsg = string.Format("已经识别时间：{0}", _PassedTS.ToString("hh\\:mm\\:ss"), bfto1);
+            string timeMsg = string.Format("已经识别时间：{0}", _PassedTS.ToString("hh\\:mm\\:ss"));
 
             // This must match the Width="600" of progressGrid in the XAML. The bar widths below
             // subtract 48, which is the 24 px margin on each side.

@@ -166,14 +166,10 @@ namespace DazzleUI2.Demo.pages
                     progressBgImg.Margin = new Thickness(24, 0, 0, 0);
                     progressBgImg.Width = width - 48;
                     progressImg.Width = 0;
-                    var im1 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
-                    num1Img.Source = im1;
-                    var im2 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
-                    num2Img.Source = im2;
-                    var im3 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
-                    num3Img.Source = im3;
-                    var im4 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
-                    num4Img.Source = im4;
+                    num1Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/gray1.jpg", UriKind.Relative));
+                    num2Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/gray2.jpg", UriKind.Relative));
+                    num3Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/gray3.jpg", UriKind.Relative));
+                    num4Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/gray4.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.ChangeFile:
                     // The bar begins at one third of the width. With a width of 600 that gives a
@@ -183,8 +179,7 @@ namespace DazzleUI2.Demo.pages
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
                     // 正在加载文件
-                    var im11 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = im11;
+                    num1Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
 
                     
                     break;
@@ -196,8 +191,7 @@ namespace DazzleUI2.Demo.pages
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
                     // 正在加载文件
-                    var im112 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = im112;
+                    num1Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
                     break;
 
                 case S2TStatus.Loaded:
@@ -207,10 +201,8 @@ namespace DazzleUI2.Demo.pages
                     progressBgImg.Width = width / 3 * 2 - 48;
                     progressImg.Width = width / 3 - 48;
                     // 已经加载完成
-                    var im12 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = im12;
-                    var im121 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = im121;
+                    num1Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
 
                     break;
                 case S2TStatus.S2Ting:
@@ -218,26 +210,19 @@ namespace DazzleUI2.Demo.pages
 
                     progressBgImg.Width = 0.0;
                     progressImg.Width = width - 48;
-                    var im13 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = im13;
-                    var im131 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = im131;
-                    var im1311 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    num3Img.Source = im1311;
+                    num1Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                    num3Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
                     break;
                 case S2TStatus.S2Ted:
 
                     // 已经转写
                     progressBgImg.Width = 0.0;
                     progressImg.Width = width - 48;
-                    var im14 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
-                    num1Img.Source = im14;
-                    var im141 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
-                    num2Img.Source = im141;
-                    var im1411 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
-                    num3Img.Source = im1411;
-                    var im14111 = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
-                    num4Img.Source = im14111;
+                    num1Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue1.jpg", UriKind.Relative));
+                    num2Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue2.jpg", UriKind.Relative));
+                    num3Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue3.jpg", UriKind.Relative));
+                    num4Img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/Skin/num/blue4.jpg", UriKind.Relative));
                     // The timer stops itself on the first redraw after completion. The null check
                     // covers the case where the error path has already stopped it.
                     if (dispatcherTimer != null)

@@ -129,18 +129,18 @@ namespace DemoRichText.Model
         /// <param name="rtbInfo"></param>
         public override void SetFormat(RichTextBox rtbInfo)
         {
-            FontStyle bold = rtbInfo.FontStyle;
-            FontStyle targetWeight = FontStyles.Normal;
-            if (bold.Equals(FontStyles.Italic))
+            FontStyle style = rtbInfo.FontStyle;
+            FontStyle targetStyle = FontStyles.Normal;
+            if (style.Equals(FontStyles.Italic))
             {
-                targetWeight = FontStyles.Normal;
+                targetStyle = FontStyles.Normal;
             }
             else
             {
-                targetWeight = FontStyles.Italic;
+                targetStyle = FontStyles.Italic;
             }
 
-            rtbInfo.FontStyle = targetWeight;
+            rtbInfo.FontStyle = targetStyle;
             rtbInfo.Focus();
         }
     }

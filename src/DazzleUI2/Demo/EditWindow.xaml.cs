@@ -723,7 +723,7 @@ namespace DazzleUI2.Demo
                 // Expects the event to carry a newly added item.
                 FontSize fontSize = (FontSize)e.AddedItems[0];
                 // Editor.Tag passes the chosen size to the format object.
-                Editor.Tag = fontSize.FontID;
+                Editor.Tag = fontSize.Size;
                 var format = RichFormatFactory.CreateRichFormat(BTNType.FontSize);
                 format.SetFormat(Editor);
             }
@@ -763,13 +763,13 @@ namespace DazzleUI2.Demo
         }
     }
     /// <summary>
-    /// Combo box item. Name is what the list displays, and FontID is the size applied to the
+    /// Combo box item. Name is what the list displays, and Size is the size applied to the
     /// editor.
     /// </summary>
     public class FontSize
     {
         public string Name { get; set; }
-        public double FontID { get; set; }
+        public double Size { get; set; }
     }
 
 }

@@ -402,19 +402,19 @@ namespace DazzleUI2.Demo
             List<DataResultUserControl> datas = OldTxtStackPanel.Children.OfType<DataResultUserControl>().ToList();
 
 
-            string strr = string.Empty;
+            string srt = string.Empty;
 
             // Entries are renumbered from 1 in panel order, whatever indexes the file held before.
             int si = 1;
             foreach (DataResultUserControl dataResultUserControl in datas)
             {
                 DataResult dr = dataResultUserControl.getDataResult();
-                strr += si + "\r\n";
-                strr += "" + OperateSaveFile.getStrTime(dr.Bg) + " --> " + OperateSaveFile.getStrTime(dr.Ed) + "\r\n";
+                srt += si + "\r\n";
+                srt += "" + OperateSaveFile.getStrTime(dr.Bg) + " --> " + OperateSaveFile.getStrTime(dr.Ed) + "\r\n";
                 // Example: "，你好。" is written as "你好". Only the listed marks are trimmed, and only
                 // at the ends.
-                char[] aa = { ',', '，', '.', '。', '!', '！', '、' };
-                strr += dr.Onebest.TrimStart(aa).TrimEnd(aa) + "\r\n\r\n";
+                char[] marks = { ',', '，', '.', '。', '!', '！', '、' };
+                srt += dr.Onebest.TrimStart(marks).TrimEnd(marks) + "\r\n\r\n";
                 si++;
             }
             string fileName = vfi.Path + "-字幕.srt";
@@ -425,7 +425,7 @@ namespace DazzleUI2.Demo
             using (FileStream fss = new FileStream(fileName, FileMode.Truncate)) //创建写入文件
             using (StreamWriter sw = new StreamWriter(fss, utf8))
             {
-                sw.Write(strr); //开始写入值
+                sw.Write(srt); //开始写入值
                 sw.Flush();
                 sw.Close();
                 fss.Close();

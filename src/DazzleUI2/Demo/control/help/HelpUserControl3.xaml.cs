@@ -40,7 +40,7 @@ namespace DazzleUI2.Demo.control.help
                  querys.Add("content", textRange.Text.Trim());
                 // The reply is ignored, and ApiUtil.post returns a "fail:" string instead of
                 // throwing, so the success message shows even when the request failed.
-                var result = ApiUtil.post(path, querys);
+                ApiUtil.post(path, querys);
                 MessageBox.Show("提交成功，感谢您的支持");
             }
             catch

@@ -50,9 +50,9 @@ namespace DazzleUI2.Demo.pages
 
         }
         /// <summary>
-        /// The handlers map in order to panels 1 through 4: button, button_Copy, zcxxBtn, jyyjBtn.
+        /// The handlers map in order to panels 1 through 4: helpBtn, contactBtn, zcxxBtn, jyyjBtn.
         /// </summary>
-        private void button_Click(object sender, RoutedEventArgs e)
+        private void helpBtn_Click(object sender, RoutedEventArgs e)
         {
             page1.Visibility = Visibility.Visible;
             page2.Visibility = Visibility.Collapsed;
@@ -60,7 +60,7 @@ namespace DazzleUI2.Demo.pages
             page4.Visibility = Visibility.Collapsed;
         }
 
-        private void button_Copy_Click(object sender, RoutedEventArgs e)
+        private void contactBtn_Click(object sender, RoutedEventArgs e)
         {
             page1.Visibility = Visibility.Collapsed;
             page2.Visibility = Visibility.Visible;

@@ -178,8 +178,8 @@ namespace DazzleUI2.Demo
                 {
                     // If the file ends partway through a block, ReadLine returns null for the
                     // missing lines. The exception then reaches the message box in Window_Loaded.
-                    DataResult dateResult = SerializerDR(index, sr.ReadLine(), sr.ReadLine(), sr.ReadLine());
-                    li.Add(dateResult);
+                    DataResult dataResult = ParseDataResult(index, sr.ReadLine(), sr.ReadLine(), sr.ReadLine());
+                    li.Add(dataResult);
                     index = sr.ReadLine();
                 }
             }
@@ -191,49 +191,49 @@ namespace DazzleUI2.Demo
         /// 序列化文本内容
         /// </summary>
         /// <param name="v"></param>
-        /// <param name="v1"></param>
+        /// <param name="timeLine"></param>
         /// <returns></returns>
-        private DataResult SerializerDR(string index, string v1, string v2, string v3)
+        private DataResult ParseDataResult(string index, string timeLine, string text, string blankLine)
         {
             DataResult dataResult = new DataResult();
 
             //00:00:09,720 --> 00:00:24,840
-            int j = v1.IndexOf("-->");
-            string start = v1.Substring(0, j).Trim();
+            int j = timeLine.IndexOf("-->");
+            string start = timeLine.Substring(0, j).Trim();
             // A time with colons but no comma leaves Bg at its default value.
             if (start.IndexOf(":") > -1)
             {
                 string[] arr = start.Split(',');
                 if (arr.Length > 1)
                 {
-                    int is2 = int.Parse(arr[1]);
+                    int bg = int.Parse(arr[1]);
                     string[] arr2 = arr[0].Split(':');
-                    is2 += (int.Parse(arr2[0]) * 60 * 60 + int.Parse(arr2[1]) * 60 + int.Parse(arr2[2])) * 1000;
-                    dataResult.Bg = is2;
+                    bg += (int.Parse(arr2[0]) * 60 * 60 + int.Parse(arr2[1]) * 60 + int.Parse(arr2[2])) * 1000;
+                    dataResult.Bg = bg;
                 }
             }
             else
             {
                 dataResult.Bg = int.Parse(start);
             }
-            string end = v1.Substring(j + 3).Trim();
+            string end = timeLine.Substring(j + 3).Trim();
             if (end.IndexOf(":") > -1)
             {
                 string[] arr = end.Split(',');
                 if (arr.Length > 1)
                 {
-                    int ie = int.Parse(arr[1]);
+                    int ed = int.Parse(arr[1]);
                     string[] arr2 = arr[0].Split(':');
-                    ie += (int.Parse(arr2[0]) * 60 * 60 + int.Parse(arr2[1]) * 60 + int.Parse(arr2[2])) * 1000;
-                    dataResult.Ed = ie;
+                    ed += (int.Parse(arr2[0]) * 60 * 60 + int.Parse(arr2[1]) * 60 + int.Parse(arr2[2])) * 1000;
+                    dataResult.Ed = ed;
                 }
             }
             else
             {
                 dataResult.Ed = int.Parse(end);
             }
-            // v3 is the blank separator line and is not stored.
-            dataResult.Onebest = v2;
+            // blankLine is the blank separator line and is not stored.
+            dataResult.Onebest = text;
             return dataResult;
         }
 
@@ -343,18 +343,18 @@ namespace DazzleUI2.Demo
             {
                 //修改当前句子的样式
                 OldTxtStackPanel.Children.OfType<DataResultUserControl>().ElementAt(lastIndex).border.Background = Brushes.WhiteSmoke;//暂时没有别的颜色，就用白烟色显示非选中
-                DataResultUserControl obje = OldTxtStackPanel.Children.OfType<DataResultUserControl>().ElementAt(_curIndex);
+                DataResultUserControl dataResultUc = OldTxtStackPanel.Children.OfType<DataResultUserControl>().ElementAt(_curIndex);
 
                 // Transforming (0, offset) adds the current offset to the control's visible
                 // position. That gives its offset in the content, and the scroll then leaves it 50
                 // px below the top.
                 double a = MyScrollViewer.VerticalOffset;
                 Point p = new Point(0, a);
-                Point s = obje.TransformToVisual(MyScrollViewer).Transform(p);
+                Point s = dataResultUc.TransformToVisual(MyScrollViewer).Transform(p);
 
                 //确定当前滑条的位置
                 MyScrollViewer.ScrollToVerticalOffset(s.Y - 50);
-                obje.border.Background = Brushes.Yellow;
+                dataResultUc.border.Background = Brushes.Yellow;
             }
             catch (Exception)
             {
@@ -368,10 +368,10 @@ namespace DazzleUI2.Demo
 
         private void all2RightBtn_Click(object sender, RoutedEventArgs e)
         {
-            foreach (DataResultUserControl obje in OldTxtStackPanel.Children.OfType<DataResultUserControl>())
+            foreach (DataResultUserControl dataResultUc in OldTxtStackPanel.Children.OfType<DataResultUserControl>())
             {
                 // Texts are appended in panel order with no separator between sentences.
-                Editor.AppendText(obje.textBlock.Text);
+                Editor.AppendText(dataResultUc.textBox.Text);
             }
         }
 
@@ -402,19 +402,19 @@ namespace DazzleUI2.Demo
             List<DataResultUserControl> datas = OldTxtStackPanel.Children.OfType<DataResultUserControl>().ToList();
 
 
-            string strr = string.Empty;
+            string srt = string.Empty;
 
             // Entries are renumbered from 1 in panel order, whatever indexes the file held before.
             int si = 1;
             foreach (DataResultUserControl dataResultUserControl in datas)
             {
                 DataResult dr = dataResultUserControl.getDataResult();
-                strr += si + "\r\n";
-                strr += "" + OperateSaveFile.getStrTime(dr.Bg) + " --> " + OperateSaveFile.getStrTime(dr.Ed) + "\r\n";
+                srt += si + "\r\n";
+                srt += "" + OperateSaveFile.getStrTime(dr.Bg) + " --> " + OperateSaveFile.getStrTime(dr.Ed) + "\r\n";
                 // Example: "，你好。" is written as "你好". Only the listed marks are trimmed, and only
                 // at the ends.
-                char[] aa = { ',', '，', '.', '。', '!', '！', '、' };
-                strr += dr.Onebest.TrimStart(aa).TrimEnd(aa) + "\r\n\r\n";
+                char[] marks = { ',', '，', '.', '。', '!', '！', '、' };
+                srt += dr.Onebest.TrimStart(marks).TrimEnd(marks) + "\r\n\r\n";
                 si++;
             }
             string fileName = vfi.Path + "-字幕.srt";
@@ -425,7 +425,7 @@ namespace DazzleUI2.Demo
             using (FileStream fss = new FileStream(fileName, FileMode.Truncate)) //创建写入文件
             using (StreamWriter sw = new StreamWriter(fss, utf8))
             {
-                sw.Write(strr); //开始写入值
+                sw.Write(srt); //开始写入值
                 sw.Flush();
                 sw.Close();
                 fss.Close();
@@ -525,13 +525,13 @@ namespace DazzleUI2.Demo
                 return;
 
             var word = SearchBox.Text;
-            foreach (DataResultUserControl obje in OldTxtStackPanel.Children.OfType<DataResultUserControl>())
+            foreach (DataResultUserControl dataResultUc in OldTxtStackPanel.Children.OfType<DataResultUserControl>())
             {
-                (obje.textBlock.Parent as Border).Background = Brushes.WhiteSmoke;
+                (dataResultUc.textBox.Parent as Border).Background = Brushes.WhiteSmoke;
                 // IndexOf(string) is case-sensitive and culture-sensitive.
-                if (obje.textBlock.Text.IndexOf(word) > -1)
+                if (dataResultUc.textBox.Text.IndexOf(word) > -1)
                 {
-                    (obje.textBlock.Parent as Border).Background = Brushes.YellowGreen;
+                    (dataResultUc.textBox.Parent as Border).Background = Brushes.YellowGreen;
                 }
             }
         }
@@ -586,12 +586,12 @@ namespace DazzleUI2.Demo
                     {
                         if (_curIndex > 0)
                         {
-                            var li = _curIndex;
+                            var lastIndex = _curIndex;
                             // The index moves before play and FlagContent, so both act on the new
                             // sentence while the old one is un-highlighted.
                             _curIndex--;
                             waveFormatUserControl.play(_li.ElementAt(_curIndex));
-                            FlagContent(li);
+                            FlagContent(lastIndex);
                         }
                     }
                 }
@@ -603,10 +603,10 @@ namespace DazzleUI2.Demo
                     {
                         if (_curIndex < _li.Count - 1)
                         {
-                            var li = _curIndex;
+                            var lastIndex = _curIndex;
                             _curIndex++;
                             waveFormatUserControl.play(_li.ElementAt(_curIndex));
-                            FlagContent(li);
+                            FlagContent(lastIndex);
                         }
                     }
                 }
@@ -723,7 +723,7 @@ namespace DazzleUI2.Demo
                 // Expects the event to carry a newly added item.
                 FontSize fontSize = (FontSize)e.AddedItems[0];
                 // Editor.Tag passes the chosen size to the format object.
-                Editor.Tag = fontSize.FontID;
+                Editor.Tag = fontSize.Size;
                 var format = RichFormatFactory.CreateRichFormat(BTNType.FontSize);
                 format.SetFormat(Editor);
             }
@@ -751,7 +751,7 @@ namespace DazzleUI2.Demo
             }
         }
 
-        private void bntPrint_Click(object sender, RoutedEventArgs e)
+        private void btnPrint_Click(object sender, RoutedEventArgs e)
         {
             PrintDialog prntDlg = new PrintDialog();
 
@@ -763,13 +763,13 @@ namespace DazzleUI2.Demo
         }
     }
     /// <summary>
-    /// Combo box item. Name is what the list displays, and FontID is the size applied to the
+    /// Combo box item. Name is what the list displays, and Size is the size applied to the
     /// editor.
     /// </summary>
     public class FontSize
     {
         public string Name { get; set; }
-        public double FontID { get; set; }
+        public double Size { get; set; }
     }
 
 }

@@ -76,7 +76,7 @@ namespace DemoRichText.Model
                     richFormat = new UnderLineRichFormat();
                     break;
                 default:
-                    richFormat = new DefaultRickFormat();
+                    richFormat = new DefaultRichFormat();
                     break;
             }
             return richFormat;
@@ -86,7 +86,7 @@ namespace DemoRichText.Model
     /// <summary>
     /// 缺省的
     /// </summary>
-    public class DefaultRickFormat : BaseRichFormat
+    public class DefaultRichFormat : BaseRichFormat
     {
         public override void SetFormat(RichTextBox rtbInfo)
         {
@@ -129,18 +129,18 @@ namespace DemoRichText.Model
         /// <param name="rtbInfo"></param>
         public override void SetFormat(RichTextBox rtbInfo)
         {
-            FontStyle bold = rtbInfo.FontStyle;
-            FontStyle targetWeight = FontStyles.Normal;
-            if (bold.Equals(FontStyles.Italic))
+            FontStyle style = rtbInfo.FontStyle;
+            FontStyle targetStyle = FontStyles.Normal;
+            if (style.Equals(FontStyles.Italic))
             {
-                targetWeight = FontStyles.Normal;
+                targetStyle = FontStyles.Normal;
             }
             else
             {
-                targetWeight = FontStyles.Italic;
+                targetStyle = FontStyles.Italic;
             }
 
-            rtbInfo.FontStyle = targetWeight;
+            rtbInfo.FontStyle = targetStyle;
             rtbInfo.Focus();
         }
     }

@@ -112,7 +112,7 @@ namespace DazzleUI2.Demo.pages
 
                 // The handler ignores its arguments, so it is called with nulls to refresh msgTb
                 // and raise TimeChanged.
-                slider_ValueChanged(null, null);
+                showPosition(null, null);
             }
         }
 
@@ -128,7 +128,7 @@ namespace DazzleUI2.Demo.pages
         /// The play state is read from the button text. The strings set here and in
         /// mediaElement_MediaEnded must match these comparisons exactly.
         /// </summary>
-        private void palyBtn_Click(object sender, RoutedEventArgs e)
+        private void playBtn_Click(object sender, RoutedEventArgs e)
         {
             // Trim lets the leading-space " 播 放" from the XAML and from the pause branch match.
             if (playTextBlock.Text.Trim() == "播 放")
@@ -377,14 +377,14 @@ namespace DazzleUI2.Demo.pages
             }
             // The width is split into 20 equal intervals. Only labels 0, 3, …, 18 get a time, and
             // the rest keep "| ".
-            double scalePixLenList = canvasMain.ActualWidth / 20;
-            double scaleTimeList = vfi.Len.TotalSeconds / 20;
+            double scalePixLen = canvasMain.ActualWidth / 20;
+            double scaleTime = vfi.Len.TotalSeconds / 20;
             for (int i = 0; i < 20; i++)
             {
-                scales.ElementAt(i).Margin = new Thickness(i * scalePixLenList, canvasMain.ActualHeight - 15, 0, 0);
+                scales.ElementAt(i).Margin = new Thickness(i * scalePixLen, canvasMain.ActualHeight - 15, 0, 0);
                 if (i % 3 == 0)
                 {
-                    double time = scaleTimeList * i;
+                    double time = scaleTime * i;
                     TimeSpan ts = TimeSpan.FromSeconds(time);
                     // The format follows that label's own time, and later checks override earlier
                     // ones. 5 s shows "|0:5", 90 s shows "|1:30", and past an hour shows h:m:s.
@@ -400,7 +400,7 @@ namespace DazzleUI2.Demo.pages
                 }
             }
         }
-        private void slider_ValueChanged(object sender1, RoutedPropertyChangedEventArgs<double> e1)
+        private void showPosition(object sender1, RoutedPropertyChangedEventArgs<double> e1)
         {
             TimeSpan ts = mediaElement.Position;
             msgTb.Text = ts.ToString(@"h'时'm'分's'秒'");
@@ -409,7 +409,7 @@ namespace DazzleUI2.Demo.pages
 
         internal void playOrPause()
         {
-            palyBtn_Click(null, null);
+            playBtn_Click(null, null);
         }
         private void mediaElement_MediaEnded(object sender, RoutedEventArgs e)
         {
@@ -453,7 +453,7 @@ namespace DazzleUI2.Demo.pages
             // This is the inverse of the tick: 150 px on a 600 px canvas with a 120 s file seeks
             // to 30 s.
             mediaElement.Position = TimeSpan.FromSeconds((nowLeft / canvasMain.ActualWidth) * vfi.Len.TotalSeconds);
-            slider_ValueChanged(null, null);
+            showPosition(null, null);
         }
         #endregion
     }
